@@ -1,0 +1,102 @@
+using UnityEngine;
+
+public class PoolManager : MonoBehaviour
+{
+	Control _control;
+	public Control control {
+		get{ 
+			if (! _control)
+				_control = FindObjectOfType (typeof(Control)) as Control;
+			return _control; 
+		}
+		set{ _control = value; }
+	}
+
+	/// <summary>
+	/// Lazily created singleton that is parented under the Control object when first accessed.
+	/// </summary>
+	static PoolManager _poolManager;
+	public static PoolManager poolManager {
+		get {
+			if (! _poolManager) {
+				_poolManager = new GameObject ().AddComponent<PoolManager> ();
+				_poolManager.name = "PoolManager";
+				_poolManager.transform.parent = _poolManager.control.transform;
+			}
+			return _poolManager;
+		}
+	}
+
+	/// <summary>
+	/// Cached list of pool transforms; it includes this object's own transform because
+	/// GetComponentsInChildren returns the root as well.
+	/// </summary>
+	Transform[] _pools;
+	public Transform[] pools {
+		get {
+			if (_pools == null)
+				_pools = GetComponentsInChildren<Transform> (true);
+			return _pools;
+		}
+		set {
+			_pools = value;
+		}
+	}
+
+	void Start ()
+	{
+
+	}
+
+	void Update ()
+	{
+
+	}
+
+	/// <summary>
+	/// When no pool is given, the pool named after the component's type is used and is created if
+	/// it does not exist.
+	/// </summary>
+	public static void Despawn <T>(T despawned, Transform pool = null) where T : Component
+	{
+		if (pool == null) {
+			string poolobject = typeof(T).ToString ();
+			pool = poolManager.GetPool (poolobject);
+		}
+        if (Application.isPlaying)
+        {
+            // The Despawned message is skipped outside play mode.
+            despawned.SendMessage("Despawned");
+        }
+		// Reparenting under a pool object that is inactive hides the despawned object.
+		despawned.transform.parent = pool;
+	}
+	
+	public Transform GetPool (string name)
+	{
+		// Find the pool and return it if it exists
+		foreach (Transform t in pools) {
+			if (t.gameObject.name == name)
+				return t;
+		}
+		
+		// Create a new pool and return it if a pool was not found
+		GameObject o = new GameObject ();
+		o.transform.parent = this.transform;
+		o.name = name;
+		o.gameObject.SetActive (false);
+		// The cache is cleared so that the next lookup also finds the new pool.
+		pools = null;
+		return o.transform;
+	}
+
+	/// <summary>
+	/// Every cached transform is destroyed, and that includes this manager's own object.
+	/// </summary>
+	public void Clear ()
+	{
+		foreach (Transform p in pools) {
+			Destroy (p.gameObject);
+		}
+	}
+}
