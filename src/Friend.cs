@@ -151,7 +151,7 @@ public class Friend : ListEntry{
 		// Zero collapses the row: it hides the action group, puts the viewport at its base height
 		// of 33 and moves the info text and status bar to their closed positions.
 		ActionUpdate(0);//hide all the extra elements and set heights
-		if( menu.screen == FriendsMenu.FriendScreen.FRIEND || menu.screen == FriendsMenu.FriendScreen.MATCHES ){
+		if( menu.screen == FriendsMenu.FriendScreen.FRIENDS || menu.screen == FriendsMenu.FriendScreen.MATCHES ){
 			GetStatus();
 			if( !amFriend ){
 				// DetermineFriendship has already set this. It is set again here so that a
@@ -207,7 +207,7 @@ public class Friend : ListEntry{
 				// The first name is only requested on the FRIEND screen and only when logged in.
 				// Otherwise nameLoaded stays false and the request is tried again on the next
 				// select.
-				if( menu.screen == FriendsMenu.FriendScreen.FRIEND && FB.IsLoggedIn ){
+				if( menu.screen == FriendsMenu.FriendScreen.FRIENDS && FB.IsLoggedIn ){
 					FB.API(query, HttpMethod.GET, NameCallback);
 				}
 			}
@@ -291,7 +291,7 @@ public class Friend : ListEntry{
 		}
 		if( amFriend ){
 			operation = -1;
-		} else if( menu.screen == FriendsMenu.FriendScreen.FRIEND || menu.screen == FriendsMenu.FriendScreen.MATCHES ){
+		} else if( menu.screen == FriendsMenu.FriendScreen.FRIENDS || menu.screen == FriendsMenu.FriendScreen.MATCHES ){
 			operation = 2;
 		} else {
 			operation = 1;

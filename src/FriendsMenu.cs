@@ -3,9 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using SmartLocalization;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Screen for the friends list, player search and social-contact import; edits are queued in

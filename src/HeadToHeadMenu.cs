@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SmartLocalization;
 
 /// <summary>
 /// Versus intro: both player panels slide in before the match scene loads.

@@ -227,6 +227,7 @@ public class LeaderboardControl : OnlineControl {
 		
 		if(CheckRegisteredAttempt.error != null){
 			Error("Can't Connect to Leaderboard");
+			RecordManager.sharedRecordManager.UnsavedRecord(recordToPost);
 		} else if(CheckRegisteredAttempt.text == "registered") {		//User already registered
 			StartCoroutine(AddScore(recordToPost));
 		} else if(CheckRegisteredAttempt.text == "unregistered") {	//User not registered

@@ -57,7 +57,7 @@ public class PlayMenu : Menu {
 	public void PlayVS(){
 		// The seed is chosen from 0 to 99, since Random.Range with ints leaves out the max.
 		PlayerPrefs.SetInt("Seed", Random.Range(0, 100));
-		PlayerPrefs.SetString("Round", "trial_1");
+		PlayerPrefs.SetString("Round", "trial_01");
 		PlayerPrefs.SetString("Mode", "VS");
 		Play();
 	}

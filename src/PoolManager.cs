@@ -71,6 +71,45 @@ public class PoolManager : MonoBehaviour
 		// Reparenting under a pool object that is inactive hides the despawned object.
 		despawned.transform.parent = pool;
 	}
+
+	/// <summary>
+	/// Takes an object out of the pool, or makes a new one when the pool is empty, and sends it
+	/// Spawned. When no pool is given, the pool named after the component's type is used.
+	/// </summary>
+	public static T Spawn <T>(Transform pool = null, GameObject reference = null) where T : Component
+	{
+		if (pool == null) {
+			pool = poolManager.GetPool (typeof(T).ToString ());
+		}
+		T spawned = pool.childCount > 0 ? pool.GetChild (0).GetComponent<T> () : Create<T> (reference);
+		spawned.transform.parent = null;
+		spawned.SendMessage ("Spawned");
+		return spawned;
+	}
+
+	/// <summary>
+	/// Fills the pool with count new objects.
+	/// </summary>
+	public static void PrePool <T>(int count, Transform pool, GameObject reference) where T : Component
+	{
+		if (pool == null) {
+			pool = poolManager.GetPool (typeof(T).ToString ());
+		}
+		for (int i = 0; i < count; i++) {
+			Create<T> (reference).transform.parent = pool;
+		}
+	}
+
+	/// <summary>
+	/// A copy of reference, or of the library's game reference for T when none is given.
+	/// </summary>
+	static T Create <T>(GameObject reference) where T : Component
+	{
+		if (reference == null) {
+			reference = poolManager.control.references.GetGameRef<T> ();
+		}
+		return Instantiate (reference).GetComponent<T> ();
+	}
 	
 	public Transform GetPool (string name)
 	{

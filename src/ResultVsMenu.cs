@@ -123,7 +123,7 @@ public class ResultVsMenu: Menu {
 		
 		this.gameType = type;
 		
-		if(gameType == Control.GameType.Arcade) {
+		if(gameType == Control.GameType.ARCADE) {
 			menus[0].ShowArcadeResults(record.record.level, score, accuracy, bonus, true);
 			// An all-zero arcade result leaves the opponent's loading bar running.
 			if(score != 0 || accuracy != 0 || bonus != 0) {
@@ -160,8 +160,8 @@ public class ResultVsMenu: Menu {
 		}
 		
 		getResults = true;
-		gameType = record.record.mode==0?Control.GameType.Arcade:Control.GameType.Trial;
-		if(gameType == Control.GameType.Arcade) {
+		gameType = record.record.mode==0?Control.GameType.ARCADE:Control.GameType.TRIAL;
+		if(gameType == Control.GameType.ARCADE) {
 			menus[0].EmptyTexts();
 			menus[1].EmptyTexts();
 		}else{
@@ -191,14 +191,14 @@ public class ResultVsMenu: Menu {
 		}
 		
 		if(record.result!=null && getResults) {
-			if(gameType == Control.GameType.Arcade) {
+			if(gameType == Control.GameType.ARCADE) {
 				menus[0].ShowArcadeResults(record.record.level, record.result.score, record.result.accuracy, record.result.bonus, true) ;
 			}else{
 				menus[0].ShowTrialResults(record.record.level, record.result.score, record.result.accuracy, record.result.bonus, true);
 			}
 		}
 		if(record.resultOpponent !=null) {
-			if(gameType == Control.GameType.Arcade) {
+			if(gameType == Control.GameType.ARCADE) {
 				menus[1].ShowArcadeResults(record.record.level, record.resultOpponent.score, record.resultOpponent.accuracy, record.resultOpponent.bonus, true);
 			}else{
 				menus[1].ShowTrialResults(record.record.level, record.resultOpponent.score, record.resultOpponent.accuracy, record.resultOpponent.bonus, true);

@@ -9,4 +9,5 @@ public struct RoundData
     public string roundName;
     public TargetSet[] targetSets;
     public int numPucks;
+    public int[] medals;
 }

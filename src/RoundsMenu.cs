@@ -184,7 +184,7 @@ public class RoundsMenu : Menu {
 	public void PlayVS() {
 		// The integer overload excludes 100, so the seed is 0..99.
 		PlayerPrefs.SetInt("Seed", UnityEngine.Random.Range(0, 100));
-		PlayerPrefs.SetString("Round", "trial_1");
+		PlayerPrefs.SetString("Round", "trial_01");
 		PlayerPrefs.SetString("Mode", "VS");
 		LoadGame();
 	}

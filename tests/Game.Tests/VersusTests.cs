@@ -1,0 +1,215 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Versus (job 13) through FriendControl and the menus that call it, against the in-process tree.
+// Two players share the server: each has a data folder (prefs and records); Be() switches.
+public class VersusTests
+{
+	readonly string aliceDir, bobDir;
+
+	public VersusTests()
+	{
+		aliceDir = TestHost.Fresh();
+		bobDir = TestHost.Fresh();
+	}
+
+	// Boots the menu scene as that player and opens the Vs screen (registers for matchmaking).
+	static void Be(string dir, string userID)
+	{
+		TestHost.UseDataFolder(dir);
+		LiteUpgrade.lite = false;
+		PlayerPrefs.SetString("UserID", userID);
+		PlayerPrefs.SetString("Name", userID);
+		MenuScene.Register();
+		SceneManager.LoadScene("Menu");
+		EngineHost.Step(1f / 30f);
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu != null && MenuControl.sharedMenu.currentMenu.name == "Intro"));
+		MenuControl.sharedMenu.GoToMenu("Vs");
+		Assert.True(TestHost.StepUntil(() => Vs.findButton.interactable));
+		Run(FriendControl.sharedControl.PullInfo(false));
+	}
+
+	static VsMenu Vs => MenuControl.sharedMenu.GetMenu("Vs").GetComponent<VsMenu>();
+	static ArrayList Entries => Vs.friendsMenu.friendsList.entries;
+	static GameRecord Match(string opponentID) => RecordManager.sharedRecordManager.GetMatch(opponentID);
+
+	static Friend Entry(string userID)
+	{
+		foreach (Friend friend in Entries)
+			if (friend.data.userID == userID) return friend;
+		return null;
+	}
+
+	static void Run(IEnumerator routine)
+	{
+		bool done = false;
+		FriendControl.sharedControl.StartCoroutine(Then(routine, () => done = true));
+		Assert.True(TestHost.StepUntil(() => done));
+	}
+
+	static IEnumerator Then(IEnumerator routine, Action end)
+	{
+		while (routine.MoveNext()) yield return routine.Current;
+		end();
+	}
+
+	static string Tree(string path)
+	{
+		int status;
+		return FirebaseTree.Handle("GET", "/" + path + ".json", new NameValueCollection(), "", out status);
+	}
+
+	static string Notice => MenuControl.sharedMenu.GetMenu("NotificationBar").GetComponent<NotificationBar>().notification.GetComponentInChildren<UnityEngine.UI.Text>().text;
+
+	// bob exists on the tree; alice finds him, adds him and challenges him from the list.
+	void AliceChallengesBob()
+	{
+		Be(bobDir, "bob");
+		Be(aliceDir, "alice");
+		Vs.friendsMenu.searchBar.text = "Bo";
+		Vs.friendsMenu.SearchFriends();
+		Assert.True(TestHost.StepUntil(() => Entry("bob") != null));
+		Entry("bob").ToggleSelection();
+		Vs.friendsMenu.Back();
+		Assert.True(RecordManager.sharedRecordManager.FriendExists("bob"));
+		Assert.True(TestHost.StepUntil(() => Entry("bob") != null && Entry("bob").status == Friend.FriendStatus.CHALLENGE));
+		Entry("bob").StatusAction();
+		Assert.True(TestHost.StepUntil(() => Match("bob") != null));
+	}
+
+	[Fact]
+	public void SearchAddAndChallengeThenDeny()
+	{
+		AliceChallengesBob();
+		Assert.Equal("play", Match("bob").GetStatus());
+		Assert.Contains("\"answer\":0", Tree("matches/alice_bob"));
+
+		// bob's first look at the Vs screen pulls the new match and tells him.
+		Be(bobDir, "bob");
+		Assert.Equal("accept", Match("alice").GetStatus());
+		Assert.True(TestHost.StepUntil(() => Notice == "alice challenged you"));
+		Entry("alice").StatusAction(-1);
+		Assert.True(TestHost.StepUntil(() => Match("alice").record.answer == -1));
+
+		Be(aliceDir, "alice");
+		Assert.Equal("denied", Match("bob").GetStatus());
+		Assert.True(TestHost.StepUntil(() => Notice == "bob denied your challenge"));
+	}
+
+	[Fact]
+	public void AcceptedChallengeOpensTheRound()
+	{
+		AliceChallengesBob();
+		Be(bobDir, "bob");
+		Entry("alice").StatusAction(1);
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
+		Assert.Equal("alice", PlayerPrefs.GetString("Opponent"));
+		Assert.Contains("\"answer\":1", Tree("matches/alice_bob"));
+	}
+
+	// As Control does at the end of a versus round.
+	static ResultVsMenu Finish(string opponentID, int score)
+	{
+		PlayerPrefs.SetString("Opponent", opponentID);
+		ResultVsMenu menu = MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
+		menu.ShowResults(score, 50, 0, Match(opponentID).record.mode == 0 ? Control.GameType.ARCADE : Control.GameType.TRIAL, opponentID);
+		return menu;
+	}
+
+	// alice plays first; bob accepts, and his round ends in a forfeit (0:0:0), so he loses.
+	void BothPlay()
+	{
+		AliceChallengesBob();
+		Finish("bob", 900);
+		Assert.True(TestHost.StepUntil(() => !Tree("matches/alice_bob").Contains("\"resultsA\":\"nothing\"")));
+		Be(bobDir, "bob");
+		Entry("alice").StatusAction(1);
+		Assert.True(TestHost.StepUntil(() => UnityEngine.Object.FindObjectOfType<Control>() != null));
+		TestHost.StepUntil(() => false, 1);
+		UnityEngine.Object.FindObjectOfType<Control>().Forfeit();
+		// bob sees the completed round first: both totals are counted once.
+		Assert.True(TestHost.StepUntil(() => Tree("players/bob").Contains("\"losses\":1") && Tree("players/alice").Contains("\"wins\":1")));
+		Assert.True(Match("alice").HaveViewed());
+	}
+
+	[Fact]
+	public void ScoresOnBothSidesGiveWinAndLoss()
+	{
+		BothPlay();
+		Assert.DoesNotContain("wins", Tree("players/bob"));
+
+		Be(aliceDir, "alice");
+		Assert.Equal("results", Match("bob").GetStatus());
+		Assert.True(TestHost.StepUntil(() => Notice == "match against bob complete!"));
+		ResultVsMenu menu = MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
+		menu.GetResults("bob");
+		Assert.True(TestHost.StepUntil(() => Match("bob").HaveViewed()));
+		Assert.True(TestHost.StepUntil(() => RecordManager.sharedRecordManager.GetFriend("bob").wins == 1));
+		Assert.Contains("\"wins\":1", Tree("players/alice"));
+	}
+
+	[Fact]
+	public void RematchRequestAcceptedStartsTheNextRound()
+	{
+		BothPlay();
+		ResultVsMenu menu = MenuControl.sharedMenu.GetMenu("ResultVs").GetComponent<ResultVsMenu>();
+		menu.Rematch();
+		Assert.True(TestHost.StepUntil(() => Match("alice").record.answer == 2));
+		Assert.Equal("awaiting", Match("alice").GetStatus());
+
+		Be(aliceDir, "alice");
+		menu = MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
+		menu.GetResults("bob");
+		Assert.True(TestHost.StepUntil(() => Match("bob").HaveViewed()));
+		menu.Rematch();
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
+		string match = Tree("matches/alice_bob");
+		Assert.Contains("\"userA\":\"bob\"", match);
+		Assert.Contains("\"resultsA\":\"nothing\",\"resultsB\":\"nothing\"", match);
+		Assert.Equal("play", Match("bob").GetStatus());
+	}
+
+	[Fact]
+	public void MatchmakingFindsARegisteredPlayerAndMakesTheMatch()
+	{
+		Be(aliceDir, "alice");
+		Vs.FindMatch();
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.GetMenu("Message").GetComponent<MessageMenu>().messageText.text.StartsWith("No matches")));
+
+		Be(bobDir, "bob");
+		Vs.FindMatch();
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
+		Assert.Equal("play", Match("alice").GetStatus());
+		Assert.Contains("\"userA\":\"bob\"", Tree("matches/alice_bob"));
+	}
+
+	[Fact]
+	public void MatchUntouchedFor48HoursExpires()
+	{
+		Be(aliceDir, "alice");
+		Be(bobDir, "bob");
+		Vs.FindMatch();
+		Assert.True(TestHost.StepUntil(() => Match("alice") != null));
+		Be(aliceDir, "alice");
+		Assert.NotNull(Match("bob"));
+		int status;
+		long old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 49 * 3600;
+		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"lastAction\":" + old + "}", out status);
+		Run(FriendControl.sharedControl.PullInfo(false));
+		Assert.Null(Match("bob"));
+		Assert.True(TestHost.StepUntil(() => Tree("matches/alice_bob") == "null"));
+	}
+
+	[Fact]
+	public void SocialImportAnswersThatNoOneIsLoggedIn()
+	{
+		Be(aliceDir, "alice");
+		Vs.friendsMenu.FacebookLogin();
+		Assert.True(TestHost.StepUntil(() => Vs.friendsMenu.friendsList.errorText.text.Contains("logged in")));
+		Assert.Empty(Entries);
+	}
+}
