@@ -30,7 +30,7 @@ public static class Program {
 		}
 	}
 
-	static void Command(string line) {
+	public static void Command(string line) {
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string rest = line.Substring(words[0].Length).Trim();
 		switch(words[0]) {
@@ -46,10 +46,7 @@ public static class Program {
 			field.onEndEdit.Invoke(field.text);
 			break;
 		case "touch":
-			// A click, as Unity's editor gives it: the mouse button without an Input.touches entry
-			// (Joystick.cs shoots on a click only when there are no touches).
 			EngineHost.SetMouseDown(new Vector3(Number(words[1]), Number(words[2]), 0));
-			EngineHost.SetTouches();
 			EngineHost.Step(Frame);
 			break;
 		case "press":

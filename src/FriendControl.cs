@@ -58,33 +58,15 @@ public class FriendControl : OnlineControl {
 		FB.API("/me/friends", HttpMethod.GET, FacebookCallback);
 	}
 
+	// Social friends could only be matched to players by a social id, which no player entry keeps.
 	void FacebookCallback(IGraphResult result) {
-		if(result.Error != null) {
-			if(friendsMenu) {
-				friendsMenu.LoadFacebook((FriendData[])null, true);
-			}
-			LoadingError(result.Error);
-			return;
-		}
-		StartCoroutine(FacebookPlayers(result.RawResult));
-	}
-
-	// Social friends who play are found by the facebookID kept on their player entry.
-	IEnumerator FacebookPlayers(string rawResult) {
-		ArrayList players = new ArrayList();
-		Dictionary<string, object> answer = Json.Deserialize(rawResult) as Dictionary<string, object>;
-		foreach(object entry in (List<object>)answer["data"]) {
-			string facebookID = (string)((Dictionary<string, object>)entry)["id"];
-			Request request = Send("GET", "players", null, new FirebaseParam().OrderByChild("facebookID").EqualTo(facebookID));
-			while(!request.done) yield return null;
-			foreach(FriendData player in ToPlayers(request.value)) {
-				player.facebookID = facebookID;
-				players.Add(player);
-			}
-		}
-		LoadingSuccess();
 		if(friendsMenu) {
-			friendsMenu.LoadFacebook(RecordManager.FriendsListToArray(players));
+			friendsMenu.LoadFacebook((FriendData[])null, result.Error != null);
+		}
+		if(result.Error != null) {
+			LoadingError(result.Error);
+		} else {
+			LoadingSuccess();
 		}
 	}
 

@@ -13,13 +13,11 @@ namespace SimpleFirebaseUnity
 {
 	public class DataSnapshot
 	{
-		public string RawJson { get; private set; }
 		// The answer parsed by MiniJSON (Dictionary<string,object>, List<object>, string, long, double, bool or null).
 		public object RawValue { get; private set; }
 
 		public DataSnapshot(string json)
 		{
-			RawJson = json;
 			RawValue = MiniJSON.Json.Deserialize(json);
 		}
 	}

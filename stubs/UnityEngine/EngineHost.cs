@@ -56,12 +56,10 @@ namespace UnityEngine {
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Input.mouseDown = nextMouseDown;
-			if (nextMouseDown) {
+			// A mouse click leaves the touches empty, as the mouse does in Unity's editor.
+			if (nextMouseDown)
 				Input.mousePos = nextMousePosition;
-				Input.touchList = new Touch[] { new Touch { position = nextMousePosition, phase = TouchPhase.Began } };
-			}
-			if (nextTouches != null)
-				Input.touchList = nextTouches;
+			Input.touchList = nextTouches ?? new Touch[0];
 			Input.anyKeyField = nextMouseDown || Input.touchList.Length > 0;
 			nextMouseDown = false;
 			nextTouches = null;
