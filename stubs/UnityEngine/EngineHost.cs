@@ -286,7 +286,7 @@ namespace UnityEngine {
 				if (c is MonoBehaviour mb && !mb.destroyed)
 					received |= Call(mb, name, value, hasValue, out object _);
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.Log("SendMessage " + name + " has no receiver!");
+				Console.Error.WriteLine("SendMessage " + name + " has no receiver!");
 		}
 	}
 }

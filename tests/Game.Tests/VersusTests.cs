@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -17,17 +18,45 @@ public class VersusTests
 		bobDir = TestHost.Fresh();
 	}
 
-	// Boots the menu scene as that player and opens the Vs screen (registers for matchmaking).
-	static void Be(string dir, string userID)
+	// Boots the menu scene as that player (set up before, not lite) to the intro.
+	static void Boot(string dir, string userID, string name)
 	{
 		TestHost.UseDataFolder(dir);
 		LiteUpgrade.lite = false;
 		PlayerPrefs.SetString("UserID", userID);
-		PlayerPrefs.SetString("Name", userID);
+		PlayerPrefs.SetString("Name", name);
+		PlayerPrefs.SetInt("PlayerSetup", 1);
 		MenuScene.Register();
 		SceneManager.LoadScene("Menu");
 		EngineHost.Step(1f / 30f);
-		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu != null && MenuControl.sharedMenu.currentMenu.name == "Intro"));
+		Assert.True(TestHost.StepUntil(() => At("Intro")));
+	}
+
+	// The intro skipped with two taps: the main menu, which polls the matches.
+	static void ToMain(string dir, string userID, string name)
+	{
+		Boot(dir, userID, name);
+		Do("touch 640 360", "touch 640 360");
+		Assert.True(TestHost.StepUntil(() => At("Main")));
+	}
+
+	static bool At(string menu) => MenuControl.sharedMenu.currentMenu != null && MenuControl.sharedMenu.currentMenu.name == menu;
+
+	static void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Program.Command(command);
+			EngineHost.Run(0.1f);
+		}
+	}
+
+	static string Text(string path) => SceneKit.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
+
+	// Opens the Vs screen (registers for matchmaking).
+	static void Be(string dir, string userID)
+	{
+		Boot(dir, userID, userID);
 		MenuControl.sharedMenu.GoToMenu("Vs");
 		Assert.True(TestHost.StepUntil(() => Vs.findButton.interactable));
 		Run(FriendControl.sharedControl.PullInfo(false));
@@ -128,9 +157,8 @@ public class VersusTests
 		Assert.True(TestHost.StepUntil(() => !Tree("matches/alice_bob").Contains("\"resultsA\":\"nothing\"")));
 		Be(bobDir, "bob");
 		Entry("alice").StatusAction(1);
-		Assert.True(TestHost.StepUntil(() => UnityEngine.Object.FindObjectOfType<Control>() != null));
-		TestHost.StepUntil(() => false, 1);
-		UnityEngine.Object.FindObjectOfType<Control>().Forfeit();
+		Assert.True(TestHost.StepUntil(() => At("Game")));
+		Do("wait 1", "tap Menus/Game/Controls/Pause", "tap Menus/Pause/Forfeit");
 		// bob sees the completed round first: both totals are counted once.
 		Assert.True(TestHost.StepUntil(() => Tree("players/bob").Contains("\"losses\":1") && Tree("players/alice").Contains("\"wins\":1")));
 		Assert.True(Match("alice").HaveViewed());
@@ -211,5 +239,68 @@ public class VersusTests
 		Vs.friendsMenu.FacebookLogin();
 		Assert.True(TestHost.StepUntil(() => Vs.friendsMenu.friendsList.errorText.text.Contains("logged in")));
 		Assert.Empty(Entries);
+	}
+
+	static string Badge => Text("Menus/SideBar/Bubble/Text") + (SceneKit.FindPath("Menus/SideBar/Bubble").GetComponent<CanvasGroup>().alpha == 1 ? "" : " hidden");
+
+	static string[] Board => Vs.leaderboard.entries.Cast<Leader>().Select(l => l.rankText.text + " " + l.nameText.text + " " + l.scoreText.text).ToArray();
+
+	[Fact]
+	public void ResultsFriendTheOpponentThenTheNoticeLeadsToTheWinAndTheBoardRanksIt()
+	{
+		BothPlay();
+		// bob, on his results: alice challenged him and is not his friend yet.
+		Do("tap Menus/ResultVs/Friend");
+		Assert.Equal("alice friended!", Text("Menus/Message/Text"));
+		Assert.False(SceneKit.FindPath("Menus/ResultVs/Friend").activeSelf);
+		Do("wait 3", "tap Menus/ResultVs/Buttons/Menu");
+		Assert.True(TestHost.StepUntil(() => At("Intro")));
+		Do("touch 640 360", "touch 640 360");
+		Assert.True(TestHost.StepUntil(() => At("Main")));
+		Do("tap Menus/Main/Versus");
+		Assert.True(TestHost.StepUntil(() => At("Vs") && Entry("alice") != null && Entry("alice").nameText.text == "alice"));
+		Assert.Equal("alice", RecordManager.sharedRecordManager.GetFriend("alice").name);
+
+		int status;
+		FirebaseTree.Handle("PATCH", "/players/carl.json", new NameValueCollection(), "{\"name\":\"carl\",\"wins\":3,\"losses\":2}", out status);
+		ToMain(aliceDir, "alice", "alice");
+		Assert.True(TestHost.StepUntil(() => Notice == "match against bob complete!" && Badge == "1"));
+		Do("tap Menus/NotificationBar/Notification/Follow");
+		Assert.True(TestHost.StepUntil(() => At("ResultVs") && RecordManager.sharedRecordManager.GetFriend("bob").wins == 1));
+		Do("wait 4", "tap Menus/SideBar/Notifications");
+		Assert.True(TestHost.StepUntil(() => At("Vs") && Vs.leaderboard.entries.Count == 3));
+		Assert.Equal(new[] { "1 carl 3 / 2", "2 alice 1 / 0", "3 bob 0 / 1" }, Board);
+		Do("wait 1", "tap Menus/Vs/Leaderboard/Options/Viewport/Toggles/FriendsToggle");
+		Assert.True(TestHost.StepUntil(() => Vs.leaderboard.entries.Count == 2));
+		Assert.Equal(new[] { "1 alice 1 / 0", "2 bob 0 / 1" }, Board);
+	}
+
+	[Fact]
+	public void ChallengeNoticeWithTheBadgeIsAcceptedOnTheWayToTheRound()
+	{
+		AliceChallengesBob();
+		ToMain(bobDir, "bob", "bob");
+		Assert.True(TestHost.StepUntil(() => Notice == "alice challenged you" && Badge == "1"));
+		Do("tap Menus/NotificationBar/Notification/Follow");
+		Assert.True(TestHost.StepUntil(() => UnityEngine.Object.FindObjectOfType<Control>() != null));
+		Assert.Contains("\"answer\":1", Tree("matches/alice_bob"));
+		Assert.Equal(1, Match("alice").record.answer);
+	}
+
+	// Name entry: a player with no name is asked for one when the round's score goes up.
+	[Fact]
+	public void PlayerWithoutANameEntersOneAtTheResults()
+	{
+		ToMain(aliceDir, "alice", "");
+		Do("tap Menus/Main/Arcade", "wait 2", "tap Menus/Rounds/Play");
+		Assert.True(TestHost.StepUntil(() => At("ResultSingle"), 300));
+		Assert.True(TestHost.StepUntil(() => Text("Menus/Message/Text") == "Name taken\ntry another!"));
+		Do("tap Menus/Message/Confirm", "tap Menus/NameInput/Confirm");
+		Assert.Equal("Please Enter A Name", Text("Menus/Message/Text"));
+		Do("tap Menus/Message/Confirm", "type Menus/NameInput/Name Rookie", "tap Menus/NameInput/Confirm");
+		Assert.True(TestHost.StepUntil(() => Text("Menus/Message/Text") == "Registered!"));
+		Assert.Equal("rookie", PlayerPrefs.GetString("Name"));
+		int status;
+		Assert.True(TestHost.StepUntil(() => Leaderboard.Handle("/GetPlayerRecords.php", new NameValueCollection { { "userID", "alice" } }, out status) != ""));
 	}
 }
