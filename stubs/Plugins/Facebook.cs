@@ -32,25 +32,21 @@ namespace Facebook.Unity {
 
 		public static bool IsLoggedIn { get { return false; } }
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null) {
-			if(callback != null) callback(new Result());
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
+			callback(new Result());
 		}
 
 		public sealed class Mobile {
-			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null) {
-				if(callback != null) callback(new Result());
+			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl, FacebookDelegate<IAppInviteResult> callback) {
+				callback(new Result());
 			}
 		}
 	}
 
 	public static class Util {
 		// The Graph API path of a profile picture, answered as JSON rather than a redirect.
-		public static string GetPictureURL(string facebookID, int? width = null, int? height = null, string type = null) {
-			string query = "";
-			if(width != null) query += "width=" + width + "&";
-			if(height != null) query += "height=" + height + "&";
-			if(type != null) query += "type=" + type + "&";
-			return "/" + facebookID + "/picture?" + query + "redirect=false";
+		public static string GetPictureURL(string facebookID, int width, int height) {
+			return "/" + facebookID + "/picture?width=" + width + "&height=" + height + "&redirect=false";
 		}
 
 		// A flat JSON object as strings (nested values keep their JSON text).

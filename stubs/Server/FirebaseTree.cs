@@ -12,7 +12,6 @@ public static class FirebaseTree
 {
 	static readonly object gate = new object();
 	static JsonObject root = new JsonObject();
-	static long pushCount;
 
 	public static void Clear()
 	{
@@ -53,10 +52,6 @@ public static class FirebaseTree
 						foreach (KeyValuePair<string, JsonNode> change in changes)
 							Set(keys.Concat(change.Key.Split('/')).ToArray(), change.Value);
 						return changes.ToJsonString();
-					case "POST":
-						string id = "-" + DateTime.UtcNow.Ticks.ToString("x15") + (++pushCount).ToString("x4");
-						Set(keys.Append(id).ToArray(), JsonNode.Parse(body));
-						return "{\"name\":\"" + id + "\"}";
 					case "DELETE":
 						Set(keys, null);
 						return "null";
@@ -100,14 +95,14 @@ public static class FirebaseTree
 		return obj.Count == 0 ? null : obj;
 	}
 
-	// orderBy ("$key" or a child name) with startAt, endAt, equalTo, limitToFirst, limitToLast.
+	// orderBy (a child name) with startAt, endAt, equalTo, limitToFirst, limitToLast.
 	static JsonNode Query(JsonNode node, NameValueCollection query)
 	{
 		string orderBy = query["orderBy"];
 		if (orderBy == null || !(node is JsonObject)) return node;
 		string by = JsonNode.Parse(orderBy).GetValue<string>();
 		var items = node.AsObject()
-			.Select(pair => new { pair.Key, pair.Value, Sort = by == "$key" ? JsonValue.Create(pair.Key) : (pair.Value as JsonObject)?[by] })
+			.Select(pair => new { pair.Key, pair.Value, Sort = (pair.Value as JsonObject)?[by] })
 			.OrderBy(item => item.Sort, Comparer<JsonNode>.Create(Compare)).ThenBy(item => item.Key, StringComparer.Ordinal)
 			.ToList();
 		if (query["startAt"] != null) items = items.Where(item => Compare(item.Sort, JsonNode.Parse(query["startAt"])) >= 0).ToList();

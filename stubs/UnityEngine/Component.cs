@@ -18,10 +18,6 @@ namespace UnityEngine {
 			return gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type) {
-			return gameObject.GetComponent(type);
-		}
-
 		public T GetComponentInChildren<T>(bool includeInactive = false) {
 			return gameObject.GetComponentInChildren<T>(includeInactive);
 		}
@@ -36,18 +32,6 @@ namespace UnityEngine {
 
 		public void SendMessage(string methodName) {
 			gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value) {
-			gameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
-			gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			gameObject.SendMessage(methodName, options);
 		}
 	}
 
@@ -72,11 +56,6 @@ namespace UnityEngine {
 			foreach (Coroutine c in EngineHost.coroutines)
 				if (c.owner == this && c.routine == routine)
 					c.done = true;
-		}
-
-		public void StopCoroutine(Coroutine routine) {
-			if (routine != null && routine.owner == this)
-				routine.done = true;
 		}
 
 		public static void print(object message) {

@@ -17,7 +17,6 @@ namespace UnityEngine {
 		static bool building;
 		static bool nextMouseDown;
 		static Vector3 nextMousePosition;
-		static Touch[] nextTouches;
 
 		public static int frameCount { get; private set; }
 
@@ -42,12 +41,8 @@ namespace UnityEngine {
 			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
 			nextMouseDown = false;
-			nextTouches = null;
 			Input.Clear();
 			Input.mousePos = Vector3.zero;
-			Screen.width = 1280;
-			Screen.height = 720;
-			Screen.dpi = 160f;
 			PlayerPrefs.Load();
 		}
 
@@ -59,10 +54,8 @@ namespace UnityEngine {
 			// A mouse click leaves the touches empty, as the mouse does in Unity's editor.
 			if (nextMouseDown)
 				Input.mousePos = nextMousePosition;
-			Input.touchList = nextTouches ?? new Touch[0];
-			Input.anyKeyField = nextMouseDown || Input.touchList.Length > 0;
+			Input.anyKeyField = nextMouseDown;
 			nextMouseDown = false;
-			nextTouches = null;
 
 			while (pendingLoads.Count > 0 && pendingLoads[0].allowSceneActivation) {
 				AsyncOperation op = pendingLoads[0];
@@ -114,10 +107,6 @@ namespace UnityEngine {
 			nextMousePosition = screenPosition;
 		}
 
-		public static void SetTouches(params Touch[] touches) {
-			nextTouches = touches;
-		}
-
 		public static GameObject[] Roots() {
 			return objects.FindAll(go => go.transform.parent == null).ToArray();
 		}
@@ -129,10 +118,6 @@ namespace UnityEngine {
 					if (c is MonoBehaviour mb)
 						list.Add(mb);
 			return list;
-		}
-
-		internal static void QueueLoad(AsyncOperation op) {
-			pendingLoads.Add(op);
 		}
 
 		// Destroys every root not kept by DontDestroyOnLoad, then builds the scene; Awake and OnEnable run once

@@ -75,13 +75,6 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		public Component GetComponent(Type type) {
-			foreach (Component c in components)
-				if (type.IsInstanceOfType(c))
-					return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>() {
 			return components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 		}
@@ -140,10 +133,6 @@ namespace UnityEngine {
 
 		public void SendMessage(string methodName) {
 			Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value) {
-			Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {

@@ -62,7 +62,7 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
 		// Unordered pairs (a body's collider, or the body itself when it has none; another
 		// collider) that overlapped at the end of the last step: only a new overlap is an entry.
@@ -243,7 +243,7 @@ namespace UnityEngine {
 	public class Cloth : Component { }
 
 	public class ParticleSystem : Component {
-		// Set by the scene (Unity's default is 5 s).
+		// Unity's default; nothing sets it.
 		public float duration = 5f;
 	}
 

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Shader : Object {
-		public static Shader Find(string name) {
-			return new Shader { name = name };
-		}
 	}
 
 	public class Material : Object {
@@ -37,21 +34,11 @@ namespace UnityEngine {
 	}
 
 	public class Texture2D : Object {
-		public int width { get; }
-		public int height { get; }
-
-		public Texture2D(int width, int height) {
-			this.width = width;
-			this.height = height;
-		}
 	}
 
 	public class Sprite : Object {
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-			return new Sprite { texture = texture, rect = rect };
+			return new Sprite();
 		}
 	}
 
@@ -123,11 +110,8 @@ namespace UnityEngine {
 	}
 
 	public class Canvas : Behaviour {
-		float _scaleFactor = 1f;
-
 		public float scaleFactor {
-			get { return _scaleFactor; }
-			set { _scaleFactor = value; }
+			get { return 1f; }
 		}
 
 		public static void ForceUpdateCanvases() {
@@ -150,7 +134,8 @@ namespace UnityEngine {
 	}
 
 	public class Camera : Behaviour {
-		float _orthographicSize = 5f;
+		// Unity's default; nothing changes it.
+		const float orthographicSize = 5f;
 
 		// The first enabled camera tagged "MainCamera" on an active object, else the first such camera.
 		public static Camera main {
@@ -168,22 +153,17 @@ namespace UnityEngine {
 			}
 		}
 
-		public float orthographicSize {
-			get { return _orthographicSize; }
-			set { _orthographicSize = value; }
-		}
-
 		// A plain orthographic camera looking along +z: the view is 2 * orthographicSize high, the screen's
 		// aspect wide, centred on the camera; z is the distance in front of it.
 		public Vector3 WorldToViewportPoint(Vector3 position) {
 			Vector3 d = position - transform.position;
-			float height = 2f * _orthographicSize;
+			float height = 2f * orthographicSize;
 			float width = height * Screen.width / Screen.height;
 			return new Vector3(0.5f + d.x / width, 0.5f + d.y / height, d.z);
 		}
 	}
 
-	// Remembers triggers (until ResetTrigger) and floats; it plays no clips.
+	// Remembers triggers and floats; it plays no clips.
 	public class Animator : Behaviour {
 		HashSet<string> triggers = new HashSet<string>();
 		Dictionary<string, float> floats = new Dictionary<string, float>();
@@ -194,11 +174,6 @@ namespace UnityEngine {
 
 		public void ResetTrigger(string name) {
 			triggers.Remove(name);
-		}
-
-		// Stand-in extra for tests: whether the trigger is set.
-		public bool GetTriggerSet(string name) {
-			return triggers.Contains(name);
 		}
 
 		public void SetFloat(string name, float value) {

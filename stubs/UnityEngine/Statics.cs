@@ -7,7 +7,7 @@ using System.IO;
 using System.Text;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, LinuxPlayer = 13 }
 
 	public static class Time {
 		// Scaled by timeScale; 0 while timeScale is 0.
@@ -20,28 +20,25 @@ namespace UnityEngine {
 		internal static bool mouseDown;
 		internal static bool anyKeyField;
 		internal static Vector3 mousePos;
-		internal static Touch[] touchList = new Touch[0];
 
 		public static bool GetMouseButtonDown(int button) {
 			return button == 0 && mouseDown;
 		}
 
 		public static Vector3 mousePosition { get { return mousePos; } }
-		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
+		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool anyKey { get { return anyKeyField; } }
 
 		internal static void Clear() {
 			mouseDown = false;
 			anyKeyField = false;
-			touchList = new Touch[0];
 		}
 	}
 
-	// The setters are stand-in extras for the host.
 	public static class Screen {
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
+		public static float dpi { get { return 160f; } }
 	}
 
 	public static class Application {

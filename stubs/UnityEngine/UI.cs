@@ -32,10 +32,6 @@ namespace UnityEngine.Events {
 			calls.Add(call);
 		}
 
-		public void RemoveAllListeners() {
-			calls.Clear();
-		}
-
 		public void Invoke(T0 arg0) {
 			foreach (UnityAction<T0> call in calls.ToArray())
 				call(arg0);
@@ -61,7 +57,6 @@ namespace UnityEngine.UI {
 					_material = new Material((Shader)null);
 				return _material;
 			}
-			set { _material = value; }
 		}
 	}
 
@@ -96,16 +91,6 @@ namespace UnityEngine.UI {
 			get { return _interactable; }
 			set { _interactable = value; }
 		}
-
-		// As Unity: also false when a CanvasGroup on this object or above is not interactable.
-		public bool IsInteractable() {
-			for (Transform t = transform; t != null; t = t.parent) {
-				CanvasGroup group = t.GetComponent<CanvasGroup>();
-				if (group != null && !group.interactable)
-					return false;
-			}
-			return _interactable;
-		}
 	}
 
 	public class Button : Selectable {
@@ -116,7 +101,6 @@ namespace UnityEngine.UI {
 
 		public ButtonClickedEvent onClick {
 			get { return _onClick; }
-			set { _onClick = value; }
 		}
 	}
 
@@ -151,8 +135,7 @@ namespace UnityEngine.UI {
 			set { _text = value ?? string.Empty; }
 		}
 
-		// Settable: a stand-in extra for the host.
-		public bool isFocused { get; set; }
+		public bool isFocused { get { return false; } }
 	}
 
 	public class ScrollRect : UIBehaviour {

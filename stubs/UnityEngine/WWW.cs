@@ -30,7 +30,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
 		// null unless the request failed or the answer was not 2xx.
 		public string error { get { return _error; } }
 		public string text { get { return _text; } }

@@ -11,7 +11,7 @@ public class OnlineJobTests
 	static string Php(string file, string query)
 	{
 		using HttpClient http = new HttpClient();
-		return http.GetStringAsync("http://127.0.0.1:" + TestHost.Server.Port + "/php/SnipeShow/" + file + "?" + query).Result;
+		return http.GetStringAsync("http://127.0.0.1:" + TestHost.Server.Port + "/" + file + "?" + query).Result;
 	}
 
 	// Another player on arcade round 1: registered name and a best total.

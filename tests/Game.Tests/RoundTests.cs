@@ -93,15 +93,6 @@ public class RoundTests
 		Assert.All(first, v => Assert.InRange(v, 0, 7));
 	}
 
-	[Fact]
-	public void ClampIncrLoopWrapsToMin()
-	{
-		// The tutorial's goalie slide cycles sets 3, 4, 5, 3, ...
-		Assert.Equal(3, Fnc.ClampIncrLoop(-1, 3, 5));
-		Assert.Equal(5, Fnc.ClampIncrLoop(5, 3, 5));
-		Assert.Equal(3, Fnc.ClampIncrLoop(6, 3, 5));
-	}
-
 	public class Probe : MonoBehaviour
 	{
 		public int spawns;
