@@ -301,7 +301,7 @@ public static class MenuScene {
 		go.AddComponent<CanvasGroup>();
 		Friend f = go.AddComponent<Friend>();
 		f.background = go.AddComponent<Image>();
-		go.AddComponent<Button>().onClick.AddListener(f.ToggleSelection);
+		go.AddComponent<Button>().onClick.AddPersistentListener(f.ToggleSelection);
 		f.highlight = Img(t, "Highlight");
 		f.statusBar = Img(t, "StatusBar");
 		f.exclamation = Img(t, "Exclamation");
@@ -318,7 +318,7 @@ public static class MenuScene {
 		for(int i = 0; i < 3; i++) Img(f.colors.transform, "Color" + i);
 		f.recordText = Label(objects, "Record");
 		f.friendGroup = Group(objects, "FriendGroup");
-		f.friendGroup.gameObject.AddComponent<Button>().onClick.AddListener(f.ToggleFriendship);
+		f.friendGroup.gameObject.AddComponent<Button>().onClick.AddPersistentListener(f.ToggleFriendship);
 		f.plusText = Img(f.friendGroup.transform, "Plus");
 		f.minusText = Img(f.friendGroup.transform, "Minus");
 		f.cancelText = Img(f.friendGroup.transform, "Cancel");

@@ -105,7 +105,11 @@ public static class Program {
 			return;
 		}
 		if(control is Button button) {
-			button.onClick.Invoke();
+			try {
+				button.onClick.Invoke();
+			} catch(Exception e) {
+				EngineHost.LogException(e);
+			}
 		} else {
 			Toggle toggle = (Toggle)control;
 			toggle.isOn = !toggle.isOn;	// the setter sends onValueChanged

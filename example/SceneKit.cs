@@ -28,7 +28,7 @@ public static class SceneKit {
 	public static Button Btn(Transform parent, string name, Action onClick = null, string text = null) {
 		Button b = Add<Button>(name, parent);
 		b.gameObject.AddComponent<Image>();
-		if(onClick != null) b.onClick.AddListener(() => onClick());
+		if(onClick != null) b.onClick.AddPersistentListener(() => onClick());
 		if(text != null) Label(b.transform, "Text", text);
 		return b;
 	}
@@ -74,7 +74,7 @@ public static class SceneKit {
 		c.target = target;
 		c.method = method;
 		c.arg = arg;
-		b.onClick.AddListener(c.Run);
+		b.onClick.AddPersistentListener(c.Run);
 	}
 
 	// "Menus/Main/Arcade": a root object, then children by name; inactive objects included. A segment may

@@ -1121,7 +1121,7 @@ public class Control : MonoBehaviour
 	{
 		//spawn time bonus target
 		if(currentSetTime > 0.5f
-			&& prevSetTime < 0.5f
+			&& prevSetTime <= 0.5f
 			&& timeBonusTarget == null
 			&& Fnc.RandomRangeWithSeed(0,3,ref timeBonusSeed) == 0)
 		{

@@ -204,7 +204,7 @@ public class Friend : ListEntry{
 			}
 			if( !nameLoaded ){
 				string query = "/" + data.facebookID + "?fields=first_name";
-				// The first name is only requested on the FRIEND screen and only when logged in.
+				// The first name is only requested on the FRIENDS screen and only when logged in.
 				// Otherwise nameLoaded stays false and the request is tried again on the next
 				// select.
 				if( menu.screen == FriendsMenu.FriendScreen.FRIENDS && FB.IsLoggedIn ){

@@ -169,11 +169,14 @@ public class FriendControl : OnlineControl {
 		string opponentID = friend.data.userID;
 		Request request = Send("DELETE", MatchPath(PlayerPrefs.GetString("UserID"), opponentID));
 		while(!request.done) yield return null;
-		if(request.ok && RecordManager.sharedRecordManager.GetMatch(opponentID) != null) {
+		// The row is refreshed only when this call removed the local match: an expiry removes it
+		// itself and keeps its note.
+		bool removed = request.ok && RecordManager.sharedRecordManager.GetMatch(opponentID) != null;
+		if(removed) {
 			RecordManager.sharedRecordManager.DeleteMatch(opponentID);
 		}
 		if(friend) {
-			friend.ActionResult(request.ok ? string.Empty : "Error deleting match", request.ok);
+			friend.ActionResult(request.ok ? string.Empty : "Error deleting match", removed);
 		}
 	}
 
@@ -280,8 +283,7 @@ public class FriendControl : OnlineControl {
 			match.resultsB = results;
 		}
 		match.timeSinceAction = 0;
-		StoreMatch(match);
-		menu.ResultsCallback(match);
+		ResultsCallback(StoreMatch(match), match, menu);
 	}
 
 	public IEnumerator GetResults(string userID, string opponentID, ResultVsMenu menu) {
@@ -292,8 +294,7 @@ public class FriendControl : OnlineControl {
 			menu.ResultError();
 			yield break;
 		}
-		StoreMatch(match);
-		menu.ResultsCallback(match);
+		ResultsCallback(StoreMatch(match), match, menu);
 	}
 
 	public IEnumerator ResultsViewed(string userID, string opponentID, ResultVsMenu menu, int answer) {
@@ -527,6 +528,16 @@ public class FriendControl : OnlineControl {
 	}
 
 	// Adds or updates the local match; an opponent who is not a friend keeps the data loaded for them.
+	// The menu's ResultsCallback re-reads the match, which gives an opponent who is not a friend
+	// a nameless FriendData: the loaded opponent is kept.
+	void ResultsCallback(GameRecord record, MatchRecord match, ResultVsMenu menu) {
+		FriendData opponent = record.opponent;
+		menu.ResultsCallback(match);
+		if(record.opponent.name == null) {
+			record.opponent = opponent;
+		}
+	}
+
 	GameRecord StoreMatch(MatchRecord match) {
 		string opponentID = match.userA == PlayerPrefs.GetString("UserID") ? match.userB : match.userA;
 		GameRecord record = RecordManager.sharedRecordManager.GetMatch(opponentID);

@@ -127,7 +127,11 @@ public class LeaderboardControl : OnlineControl {
 				settings.ClearSuccess();
 			}
 		} else if(MenuControl.sharedMenu.currentMenu is LoadingMenu) {
-			CheckSync();
+			if(ClearPost.error != null) {
+				SyncError();
+			} else {
+				CheckSync();
+			}
 		}
 	}
 

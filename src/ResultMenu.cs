@@ -199,9 +199,10 @@ public class ResultMenu : Menu {
 		string[] parse;
 		switch(control.gameType){
 		case Control.GameType.ARCADE:
-			// parse holds the cached arcade round list, and index has already been moved to the
-			// next round. Only arcade games advance.
-			parse = Round.LoadFromCache("rounds", new string[]{"arcade"});
+		case Control.GameType.TRIAL:
+			// parse holds the cached round list of the game's type, and index has already been
+			// moved to the next round.
+			parse = Round.LoadFromCache("rounds", new string[]{control.gameType == Control.GameType.ARCADE ? "arcade" : "trial"});
 			PlayerPrefs.SetString("Round", parse[index]);
 			control.LoadGame();
 			MenuControl.sharedMenu.GoToMenu("Game");
@@ -269,6 +270,8 @@ public class ResultMenu : Menu {
 					r.SetMessage("match", "forfeit", gameObject.name == "ResultPlayer" ? 1 : 0);
 					r.TallyFinished();
 				}
+			}else{
+				nextButton.gameObject.SetActive(false);
 			}
 			return;
 		}
@@ -338,6 +341,8 @@ public class ResultMenu : Menu {
 					r.ShowMessage();
 					r.TallyFinished();
 				}
+			}else{
+				nextButton.gameObject.SetActive(false);
 			}
 			return;
 		}
@@ -399,8 +404,6 @@ public class ResultMenu : Menu {
 		nextButton.gameObject.SetActive(false);
 		message.gameObject.SetActive(true);
 		leaderboard.gameObject.SetActive(false);
-		// Clearing the listeners stops the replay button from running its configured action after
-		// the tutorial.
 		replayButton.onClick.RemoveAllListeners();
 	}
 	

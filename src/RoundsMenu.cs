@@ -164,6 +164,8 @@ public class RoundsMenu : Menu {
 		} else {
 			MenuControl.sharedMenu.GetMenu("Message").GetComponent<MessageMenu>().UpdateText(message, -1);
 		}
+		roundViewer.PurgeList();
+		currentOption = -1;
 		if(roundType == "Arcade") {
 			roundViewer.Initialize(Round.LoadFromCache("rounds", new string[] { "arcade"} ), Control.GameType.ARCADE);
 		} else if(roundType == "Trial") {

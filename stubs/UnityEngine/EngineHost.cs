@@ -204,8 +204,8 @@ namespace UnityEngine {
 				MarkDestroyed(child.gameObject);
 		}
 
-		// Like Unity, an exception in a message or coroutine is logged and the frame goes on.
-		internal static void LogException(Exception e) {
+		// Like Unity, an exception in a message, coroutine or click handler is logged and the frame goes on.
+		public static void LogException(Exception e) {
 			if (e is TargetInvocationException && e.InnerException != null)
 				e = e.InnerException;
 			Console.Error.WriteLine(e.GetType().FullName + ": " + e.Message + Environment.NewLine + e.StackTrace);

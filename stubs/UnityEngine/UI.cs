@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI and UnityEngine.Events: the UI components keep the values set on them and
-// draw nothing; events call their listeners when invoked (a tap is an Invoke).
+// draw nothing; events call their listeners when invoked (a tap is an Invoke). The listeners a scene wires
+// are persistent: RemoveAllListeners removes only those added from script, as in Unity.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -9,7 +10,12 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0>(T0 arg0);
 
 	public class UnityEvent {
+		List<UnityAction> persistentCalls = new List<UnityAction>();
 		List<UnityAction> calls = new List<UnityAction>();
+
+		public void AddPersistentListener(UnityAction call) {
+			persistentCalls.Add(call);
+		}
 
 		public void AddListener(UnityAction call) {
 			calls.Add(call);
@@ -20,6 +26,8 @@ namespace UnityEngine.Events {
 		}
 
 		public void Invoke() {
+			foreach (UnityAction call in persistentCalls.ToArray())
+				call();
 			foreach (UnityAction call in calls.ToArray())
 				call();
 		}
@@ -66,7 +74,7 @@ namespace UnityEngine.UI {
 
 		public string text {
 			get { return _text; }
-			set { _text = value; }
+			set { _text = value ?? string.Empty; }
 		}
 
 		public int fontSize {

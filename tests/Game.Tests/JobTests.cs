@@ -207,8 +207,18 @@ public class JobTests
 		ToRound("Trials");
 		Assert.Equal(Control.GameType.TRIAL, Game.gameType);
 		Assert.True(TestHost.StepUntil(() => Game.roundRunning, 15));
-		Play(() => Current == "ResultSingle", 40);
+		bool timeBonus = false;
+		Play(() =>
+		{
+			timeBonus |= Game.activeTargets.Cast<Target>().Any(x => x && x.timeBonus > 0 && x.gameObject.activeInHierarchy);
+			return Current == "ResultSingle";
+		}, 40);
+		Assert.True(timeBonus);
 		Assert.Equal("Trial-01", TextAt("Menus/ResultSingle/Round"));
+		Assert.True(TestHost.StepUntil(() => Find("Menus/ResultSingle/Buttons").GetComponent<CanvasGroup>().interactable, 20));
+		Do("tap Menus/ResultSingle/Buttons/Next");
+		Reach("Game");
+		Assert.Equal("trial_02", PlayerPrefs.GetString("Round"));
 	}
 
 	[Fact]
@@ -233,6 +243,9 @@ public class JobTests
 		Reach("Game");
 		Assert.Equal("arcade_02", PlayerPrefs.GetString("Round"));
 		Assert.Equal(1, Round.current.roundIndex);
+		// No shot fired: nothing to show, and no Next.
+		Reach("ResultSingle", 300);
+		Assert.False(Find("Menus/ResultSingle/Buttons/Next").activeSelf);
 	}
 
 	[Fact]
@@ -295,6 +308,9 @@ public class JobTests
 		for (var slide = TutorialMenu.SlideType.SHOOTING; slide <= TutorialMenu.SlideType.TEST; slide++)
 		{
 			Assert.True(TestHost.StepUntil(() => tutorial.currentSlide == slide, 20), "slide " + slide + ", at " + tutorial.currentSlide);
+			// A tap while the panel still resizes throws in its handler: logged, the tutorial goes on.
+			if (slide == TutorialMenu.SlideType.SHOOTING)
+				Do("tap Menus/Tutorial/Panel/Shooting/Go");
 			Do("wait 1", "tap Menus/Tutorial/Panel/" + tutorial.slides[(int)slide].name + "/Go");
 			if (slide < TutorialMenu.SlideType.TEST)
 				Play(() => tutorial.currentSlide != slide, 60);
@@ -303,6 +319,11 @@ public class JobTests
 		Play(() => Current == "ResultSingle", 40);
 		Assert.Equal("tutorial", TextAt("Menus/ResultSingle/Round"));
 		Assert.True(Find("Menus/ResultSingle/Message").activeSelf);
+		Assert.True(TestHost.StepUntil(() => Find("Menus/ResultSingle/Buttons").GetComponent<CanvasGroup>().interactable, 20));
+		Do("tap Menus/ResultSingle/Buttons/Replay");
+		Reach("Game");
+		Assert.Equal(Control.GameType.TRIAL, Game.gameType);
+		Assert.True(Find("Menus/Game/Controls/Pause").activeSelf);
 	}
 
 	[Fact]

@@ -183,6 +183,11 @@ public class OnlineJobTests
 		Do("tap Menus/Rounds/Sync");
 		Assert.True(TestHost.StepUntil(() => RecordManager.sharedRecordManager.unsavedRecords.Count == 0));
 		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.overlays.Count == 0));
+		// The grid is rebuilt once and the board lists the score just posted.
+		PlayerList list = List("Rounds");
+		Assert.True(TestHost.StepUntil(() => Loaded(list) && list.entries.Count == 1));
+		Assert.Equal(new[] { "1 skater*" }, Rows(list));
+		Assert.Single(SceneKit.FindPath("Menus/Rounds/Viewer/Content").GetComponentsInChildren<Text>(), t => t.text == "Arcade01");
 		Assert.Equal("1", Php("GetRank.php", "userID=" + Me + "&mode=0&level=0"));
 		Assert.Equal("0\t0\t" + results.total + "\n", Php("GetPlayerRecords.php", "userID=" + Me));
 	}
@@ -249,7 +254,7 @@ public class OnlineJobTests
 	[Fact]
 	public void ClearDataWipesServerScoresAndLocalRecords()
 	{
-		TestHost.Fresh();
+		string dir = TestHost.Fresh();
 		Registered("skater");
 		PlayRound();
 		Assert.True(TestHost.StepUntil(() => Php("GetPlayerRecords.php", "userID=" + Me) != ""));
@@ -259,5 +264,17 @@ public class OnlineJobTests
 		Assert.Equal("", Php("GetPlayerRecords.php", "userID=" + Me));
 		Assert.Equal(0, RecordManager.sharedRecordManager.arcadeRecords[0].total);
 		Assert.Equal(0, PlayerPrefs.GetInt("ClearData"));
+
+		// Cleared with the server down: the next boot, the server still down, gets past the splash
+		// and the clear waits for a later one.
+		TestHost.Server.Stop();
+		Do("tap Menus/Message/Confirm", "tap Menus/Settings/Clear", "wait 1", "tap Menus/ClearConfirm/Confirm");
+		Assert.Equal("Clearing Data", Text("Menus/Message/Text"));
+		Assert.True(TestHost.StepUntil(() => Text("Menus/Message/Text") == "Data cleared!"));
+		TestHost.UseDataFolder(dir);
+		Boot();
+		Assert.True(TestHost.StepUntil(() => At("Main")));
+		Assert.Equal(1, PlayerPrefs.GetInt("ClearData"));
+		TestHost.Server.Start();
 	}
 }

@@ -230,6 +230,18 @@ public class VersusTests
 		Run(FriendControl.sharedControl.PullInfo(false));
 		Assert.Null(Match("bob"));
 		Assert.True(TestHost.StepUntil(() => Tree("matches/alice_bob") == "null"));
+
+		// 2 s short of 48 h: alice's row counts down, and its expiry note stays.
+		Be(bobDir, "bob");
+		Vs.FindMatch();
+		Assert.True(TestHost.StepUntil(() => Match("alice") != null));
+		old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 48 * 3600 + 2;
+		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"lastAction\":" + old + "}", out status);
+		Be(aliceDir, "alice");
+		Assert.True(TestHost.StepUntil(() => Entry("bob") != null && Entry("bob").infoText.text == "match expired"));
+		Do("wait 2");
+		Assert.Equal("match expired", Entry("bob").infoText.text);
+		Assert.Null(Match("bob"));
 	}
 
 	[Fact]
@@ -252,6 +264,7 @@ public class VersusTests
 		// bob, on his results: alice challenged him and is not his friend yet.
 		Do("tap Menus/ResultVs/Friend");
 		Assert.Equal("alice friended!", Text("Menus/Message/Text"));
+		Assert.Equal("alice", RecordManager.sharedRecordManager.GetFriend("alice").name);
 		Assert.False(SceneKit.FindPath("Menus/ResultVs/Friend").activeSelf);
 		Do("wait 3", "tap Menus/ResultVs/Buttons/Menu");
 		Assert.True(TestHost.StepUntil(() => At("Intro")));
