@@ -122,7 +122,7 @@ namespace SimpleFirebaseUnity.MiniJSON
 		{
 			if(value == null) {
 				builder.Append("null");
-			} else if(value is string || value is char) {
+			} else if(value is string) {
 				WriteString(builder, value.ToString());
 			} else if(value is bool) {
 				builder.Append((bool)value ? "true" : "false");
@@ -138,18 +138,7 @@ namespace SimpleFirebaseUnity.MiniJSON
 					Write(builder, entry.Value);
 				}
 				builder.Append('}');
-			} else if(value is IList) {
-				builder.Append('[');
-				bool first = true;
-				foreach(object item in (IList)value) {
-					if(!first) builder.Append(',');
-					first = false;
-					Write(builder, item);
-				}
-				builder.Append(']');
-			} else if(value is float || value is double || value is decimal) {
-				builder.Append(Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture));
-			} else if(value is IConvertible && value.GetType().IsPrimitive || value is Enum) {
+			} else if(value is IConvertible && value.GetType().IsPrimitive) {
 				builder.Append(Convert.ToInt64(value).ToString(CultureInfo.InvariantCulture));
 			} else {
 				WriteString(builder, value.ToString());

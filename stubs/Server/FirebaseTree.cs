@@ -4,23 +4,21 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
 public static class FirebaseTree
 {
-	static readonly object gate = new object();
 	static JsonObject root = new JsonObject();
 
 	public static void Clear()
 	{
-		lock (gate) root = new JsonObject();
+		lock (GameServer.store) root = new JsonObject();
 	}
 
 	public static string Handle(string method, string path, NameValueCollection query, string body, out int status)
 	{
-		lock (gate)
+		lock (GameServer.store)
 		{
 			string file = path.Substring(path.LastIndexOf('/') + 1);
 			if (file == "GetRankVs.php" || file == "LocalScoresVs.php" || file == "TopScoresVs.php")
@@ -39,6 +37,7 @@ public static class FirebaseTree
 				status = 200;
 				switch (method)
 				{
+					default:	// the client sends only GET, PUT, PATCH and DELETE
 					case "GET":
 						JsonNode node = Query(Get(keys), query);
 						return node == null ? "null" : node.ToJsonString();
@@ -56,8 +55,6 @@ public static class FirebaseTree
 						Set(keys, null);
 						return "null";
 				}
-				status = 405;
-				return "{\"error\":\"Method not allowed\"}";
 			}
 			catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is FormatException)
 			{
@@ -148,14 +145,7 @@ public static class FirebaseTree
 			.Where(row => row.Wins + row.Losses > 0 && (keep.Count == 0 || row.Id == userID || keep.Contains(row.Id)))
 			.OrderByDescending(row => row.Wins).ThenBy(row => row.Losses).ThenBy(row => row.Name, StringComparer.Ordinal)
 			.ToList();
-		int rank = rows.FindIndex(row => row.Id == userID);
-		if (file == "GetRankVs.php") return rank < 0 ? "" : (rank + 1).ToString();
-		var shown = file == "LocalScoresVs.php" ? rows.Skip(Math.Max(rank - 9, 0)).Take(25).ToList() : rows.Take(25).ToList();
-		// The top list ends with the caller's own row when they rank below it.
-		if (file == "TopScoresVs.php" && rank >= 25) shown.Add(rows[rank]);
-		StringBuilder text = new StringBuilder();
-		foreach (var row in shown) text.Append(row.Name).Append('\t').Append(row.Wins).Append('\t').Append(row.Losses).Append('\n');
-		return text.ToString();
+		return Leaderboard.Board(file, rows, row => row.Id == userID, row => row.Name + "\t" + row.Wins + "\t" + row.Losses);
 	}
 
 	static long Number(JsonNode node)

@@ -11,7 +11,8 @@ using System.Web;
 
 public class GameServer
 {
-	static readonly object store = new object();
+	// The one lock of the in-memory store: every request, and FirebaseTree's direct callers (the tests).
+	internal static readonly object store = new object();
 
 	TcpListener listener;
 	public int Port;

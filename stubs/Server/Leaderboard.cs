@@ -26,7 +26,8 @@ public static class Leaderboard
 	{
 		status = 200;
 		string userID = query["userID"] ?? "";
-		switch (path.Substring(path.LastIndexOf('/') + 1))
+		string file = path.Substring(path.LastIndexOf('/') + 1);
+		switch (file)
 		{
 			case "CheckRegistered.php":
 				return names.ContainsKey(userID) ? "registered" : "unregistered";
@@ -53,15 +54,7 @@ public static class Leaderboard
 			case "GetRank.php":
 			case "LocalScores.php":
 			case "TopScores.php":
-				List<Score> rows = Ranked(query);
-				int rank = rows.FindIndex(s => s.userID == userID);
-				if (path.EndsWith("GetRank.php"))
-					return rank == -1 ? "" : (rank + 1).ToString();
-				if (path.EndsWith("LocalScores.php"))
-					return Rows(rows.Skip(Math.Max(rank - 9, 0)).Take(25));
-				// Top: the first rows; a player ranked below them is added as the last row.
-				IEnumerable<Score> top = rows.Take(25);
-				return Rows(rank >= 25 ? top.Append(rows[rank]) : top);
+				return Board(file, Ranked(query), s => s.userID == userID, s => names[s.userID] + "\t" + s.total + "\t" + s.medal);
 		}
 		status = 404;
 		return "not found";
@@ -95,11 +88,21 @@ public static class Leaderboard
 			.OrderByDescending(s => s.total).ThenBy(s => s.order).ToList();
 	}
 
-	static string Rows(IEnumerable<Score> rows)
+	// The answer of a board file (GetRank, LocalScores, TopScores, or their versus forms) from the rows
+	// ranked best first: GetRank the caller's rank from 1 (nothing when unranked); LocalScores the
+	// rows from nine above the caller, 25 at most; TopScores the first 25 rows, and the caller's own
+	// row last when they rank below them. One line per row.
+	public static string Board<T>(string file, List<T> rows, Predicate<T> isCaller, Func<T, string> line)
 	{
+		int rank = rows.FindIndex(isCaller);
+		if (file.StartsWith("GetRank"))
+			return rank == -1 ? "" : (rank + 1).ToString();
+		IEnumerable<T> shown = file.StartsWith("LocalScores") ? rows.Skip(Math.Max(rank - 9, 0)).Take(25) : rows.Take(25);
+		if (file.StartsWith("TopScores") && rank >= 25)
+			shown = shown.Append(rows[rank]);
 		StringBuilder text = new StringBuilder();
-		foreach (Score s in rows)
-			text.Append(names[s.userID]).Append('\t').Append(s.total).Append('\t').Append(s.medal).Append('\n');
+		foreach (T row in shown)
+			text.Append(line(row)).Append('\n');
 		return text.ToString();
 	}
 }

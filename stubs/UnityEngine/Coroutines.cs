@@ -1,9 +1,8 @@
 // Stand-in for Unity's coroutines: Coroutine, YieldInstruction, WaitForSeconds and AsyncOperation.
-// A routine may yield null (next frame), WaitForSeconds (scaled time), WWW, AsyncOperation, a Coroutine
-// or another IEnumerator (run as a nested coroutine); it resumes in the frame's coroutine phase, after Update.
+// A routine may yield null (next frame), WaitForSeconds (scaled time), WWW or AsyncOperation; it resumes
+// in the frame's coroutine phase, after Update.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class YieldInstruction {
@@ -31,7 +30,6 @@ namespace UnityEngine {
 		object waitFor;
 		float resumeTime;
 		int lastFrame;
-		readonly List<Coroutine> waiters = new List<Coroutine>();
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
 			if (!owner.gameObject.activeInHierarchy) {
@@ -66,8 +64,6 @@ namespace UnityEngine {
 				return false;
 			case AsyncOperation op:
 				return !op.isDone;
-			case Coroutine c:
-				return !c.done;
 			default:
 				return false;
 			}
@@ -83,24 +79,12 @@ namespace UnityEngine {
 				more = false;
 			}
 			if (!more || done) {
-				Finish();
+				done = true;
 				return;
 			}
 			waitFor = routine.Current;
 			if (waitFor is WaitForSeconds w)
 				resumeTime = Time.time + w.seconds;
-			else if (waitFor is IEnumerator nested)
-				waitFor = Start(owner, nested);
-			if (waitFor is Coroutine c && !c.done)
-				c.waiters.Add(this);
-		}
-
-		// A routine waiting for this one goes on at once, as in Unity.
-		void Finish() {
-			done = true;
-			foreach (Coroutine w in waiters)
-				if (!w.done && w.owner && w.owner.gameObject.activeInHierarchy)
-					w.Advance();
 		}
 	}
 }

@@ -23,11 +23,6 @@ namespace UnityEngine {
 			EngineHost.objects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
 

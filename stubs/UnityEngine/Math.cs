@@ -23,18 +23,7 @@ namespace UnityEngine {
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 
-		// Unity compares vectors approximately (squared distance below 1e-10).
-		public static bool operator ==(Vector2 a, Vector2 b) {
-			float dx = a.x - b.x, dy = a.y - b.y;
-			return dx * dx + dy * dy < 9.99999944E-11f;
-		}
-		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-		public override bool Equals(object other) { return other is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
-		public override int GetHashCode() { return HashCode.Combine(x, y); }
-		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 
 	public struct Vector3 {
@@ -90,7 +79,6 @@ namespace UnityEngine {
 
 		public override bool Equals(object other) { return other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
 	public struct Color {
@@ -128,29 +116,24 @@ namespace UnityEngine {
 
 		public override bool Equals(object other) { return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Rect {
-		public float x;
-		public float y;
 		public float width;
 		public float height;
 
+		// Unity's signature; only the size is kept, as nothing reads the position.
 		public Rect(float x, float y, float width, float height) {
-			this.x = x;
-			this.y = y;
 			this.width = width;
 			this.height = height;
 		}
 	}
 
 	public struct Bounds {
-		public Vector3 center;
 		public Vector3 size;
 
+		// Unity's signature; only the size is kept, as nothing reads the centre.
 		public Bounds(Vector3 center, Vector3 size) {
-			this.center = center;
 			this.size = size;
 		}
 

@@ -48,11 +48,6 @@ namespace UnityEngine {
 	public struct LayerMask {
 		public static int NameToLayer(string layerName) {
 			switch(layerName) {
-				case "Default": return 0;
-				case "TransparentFX": return 1;
-				case "Ignore Raycast": return 2;
-				case "Water": return 4;
-				case "UI": return 5;
 				case "Puck": return 8;
 				case "Ghost": return 9;
 				case "Bottle": return 10;

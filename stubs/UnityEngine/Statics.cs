@@ -129,12 +129,12 @@ namespace UnityEngine {
 			Write();
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) {
-			return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+		public static int GetInt(string key) {
+			return Values.TryGetValue(key, out object v) && v is int i ? i : 0;
 		}
 
-		public static string GetString(string key, string defaultValue = "") {
-			return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+		public static string GetString(string key) {
+			return Values.TryGetValue(key, out object v) && v is string s ? s : "";
 		}
 
 		public static void SetInt(string key, int value) {

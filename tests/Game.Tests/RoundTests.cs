@@ -104,7 +104,8 @@ public class RoundTests
 	{
 		TestHost.Fresh();
 		new GameObject("Control").AddComponent<Control>();
-		GameObject reference = new GameObject("ProbeRef", typeof(Probe));
+		GameObject reference = new GameObject("ProbeRef");
+		reference.AddComponent<Probe>();
 
 		Probe first = PoolManager.Spawn<Probe>(null, reference);
 		Assert.Equal(1, first.spawns);
