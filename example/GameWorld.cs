@@ -175,22 +175,22 @@ public static class GameWorld {
 		Transform scorePanel = hud.Find("Score");
 		control.scoreText = Label(scorePanel, "Score", "0");
 		control.multiplierText = Label(scorePanel, "Multiplier", "Mult:1");
-		control.multiplierImages = new Image[] { Img(scorePanel, "Pip1"), Img(scorePanel, "Pip2"), Img(scorePanel, "Pip3") };
+		control.multiplierImages = new Image[] { Add<Image>("Pip1", scorePanel), Add<Image>("Pip2", scorePanel), Add<Image>("Pip3", scorePanel) };
 		control.multiplierSprites = Sprites(2);
 		Transform roundPanel = hud.Find("Round");
 		control.roundTimeText = Label(roundPanel, "Time", "00.0");
-		control.timerImage = Img(roundPanel, "TimerBar");
+		control.timerImage = Add<Image>("TimerBar", roundPanel);
 		control.waveText = Label(Obj("Wave", roundPanel).transform, "Text");
 		control.messageText = Label(Obj("Message", hud).transform, "Text");
 		Transform title = Obj("Title", hud).transform;
 		title.gameObject.AddComponent<TextDisplay>();
 		title.gameObject.AddComponent<CanvasGroup>();
 		control.titleText = Label(title, "Text");
-		player.aimImage = Img(hud, "Aim");
+		player.aimImage = Add<Image>("Aim", hud);
 
 		Joystick joystick = Add<Joystick>("Joystick", hud.Find("Controls"));
-		Img(joystick.transform, "Back").rectTransform.sizeDelta = new Vector2(200f, 200f);
-		Img(joystick.transform, "Front").rectTransform.sizeDelta = new Vector2(100f, 100f);
+		Add<Image>("Back", joystick.transform).rectTransform.sizeDelta = new Vector2(200f, 200f);
+		Add<Image>("Front", joystick.transform).rectTransform.sizeDelta = new Vector2(100f, 100f);
 		player.joystick = joystick;
 	}
 

@@ -85,7 +85,7 @@ public static class MenuScene {
 		go.AddComponent<CanvasGroup>();
 		LoadingBar bar = go.AddComponent<LoadingBar>();
 		bar.loadingImages = new Image[4];
-		for(int i = 0; i < 4; i++) bar.loadingImages[i] = Img(go.transform, "Dot" + i);
+		for(int i = 0; i < 4; i++) bar.loadingImages[i] = Add<Image>("Dot" + i, go.transform);
 		bar.loadingSprites = Sprites(2);
 		return bar;
 	}
@@ -96,8 +96,8 @@ public static class MenuScene {
 		LoadingMenu loading = MenuOf<LoadingMenu>(go.transform, "Loading");
 		loading.loadingBar = Bar(loading.transform);
 		loading.insert = Rect(loading.transform, "Insert", 0, 0);
-		loading.black = Img(loading.transform, "Black");
-		loading.logo = Img(loading.transform, "Logo");
+		loading.black = Add<Image>("Black", loading.transform);
+		loading.logo = Add<Image>("Logo", loading.transform);
 		go.AddComponent<MenuControl>();
 	}
 
@@ -229,9 +229,9 @@ public static class MenuScene {
 		((RectTransform)go.transform).sizeDelta = new Vector2(0, 40);
 		go.AddComponent<CanvasGroup>();
 		Leader l = go.AddComponent<Leader>();
-		l.highlightImage = Img(go.transform, "Highlight");
+		l.highlightImage = Add<Image>("Highlight", go.transform);
 		l.rankText = Label(go.transform, "Rank");
-		l.medalImage = Img(go.transform, "Medal");
+		l.medalImage = Add<Image>("Medal", go.transform);
 		l.medals = Sprites(4);
 		l.nameText = Label(go.transform, "Name");
 		l.scoreText = Label(go.transform, "Score");
@@ -245,12 +245,12 @@ public static class MenuScene {
 		go.AddComponent<Image>();
 		go.AddComponent<Button>();
 		RoundOption o = go.AddComponent<RoundOption>();
-		Img(go.transform, "Border");
+		Add<Image>("Border", go.transform);
 		Label(go.transform, "Text");
 		Label(go.transform, "Score");
-		Img(go.transform, "Medal");
+		Add<Image>("Medal", go.transform);
 		Label(go.transform, "Pucks");
-		Img(go.transform, "Bottle");
+		Add<Image>("Bottle", go.transform);
 		Label(Obj("Lock", go.transform).transform, "Text", "locked");
 		o.sprites = Sprites(3);
 		o.medals = Sprites(3);
@@ -302,26 +302,26 @@ public static class MenuScene {
 		Friend f = go.AddComponent<Friend>();
 		f.background = go.AddComponent<Image>();
 		go.AddComponent<Button>().onClick.AddPersistentListener(f.ToggleSelection);
-		f.highlight = Img(t, "Highlight");
-		f.statusBar = Img(t, "StatusBar");
-		f.exclamation = Img(t, "Exclamation");
+		f.highlight = Add<Image>("Highlight", t);
+		f.statusBar = Add<Image>("StatusBar", t);
+		f.exclamation = Add<Image>("Exclamation", t);
 		f.nameText = Faded(t, "Name");
 		f.infoText = Label(t, "Info");
 		f.timeText = Label(t, "Time");
 		f.loadingBar = Bar(t);
-		f.viewPort = Img(t, "Viewport");
+		f.viewPort = Add<Image>("Viewport", t);
 		f.viewportObjects = Group(f.viewPort.transform, "Objects");
 		Transform objects = f.viewportObjects.transform;
 		f.profilePic = Group(objects, "Profile");
 		f.profilePic.gameObject.AddComponent<Image>();
 		f.colors = Group(objects, "Colors");
-		for(int i = 0; i < 3; i++) Img(f.colors.transform, "Color" + i);
+		for(int i = 0; i < 3; i++) Add<Image>("Color" + i, f.colors.transform);
 		f.recordText = Label(objects, "Record");
 		f.friendGroup = Group(objects, "FriendGroup");
 		f.friendGroup.gameObject.AddComponent<Button>().onClick.AddPersistentListener(f.ToggleFriendship);
-		f.plusText = Img(f.friendGroup.transform, "Plus");
-		f.minusText = Img(f.friendGroup.transform, "Minus");
-		f.cancelText = Img(f.friendGroup.transform, "Cancel");
+		f.plusText = Add<Image>("Plus", f.friendGroup.transform);
+		f.minusText = Add<Image>("Minus", f.friendGroup.transform);
+		f.cancelText = Add<Image>("Cancel", f.friendGroup.transform);
 		// The status controls stay on the row, shown while it is closed too.
 		f.statusText = Label(t, "StatusText");
 		f.actionButtons = Group(t, "Actions");
@@ -355,7 +355,7 @@ public static class MenuScene {
 		f.backButton.gameObject.AddComponent<TextDisplay>();
 		f.facebookButton = Btn(ft, "Facebook", f.FacebookLogin);
 		Btn(f.facebookButton.transform, "AddAll", f.AddAllFriends, "Add all");
-		Img(f.facebookButton.transform, "Image");
+		Add<Image>("Image", f.facebookButton.transform);
 		f.facebookSprites = Sprites(2);
 		f.inviteButton = Btn(ft, "Invite", f.InviteFriends, "Invite");
 		f.friendsList = List(ft, "List", null, FriendPrefab(), false);
@@ -365,12 +365,12 @@ public static class MenuScene {
 		HeadToHeadMenu m = MenuOf<HeadToHeadMenu>(menus, "HeadToHead");
 		Transform t = m.transform;
 		((RectTransform)t).sizeDelta = new Vector2(800, 450);
-		m.bar = Img(t, "Bar");
+		m.bar = Add<Image>("Bar", t);
 		m.left = Rect(t, "Left", 400, 450);
-		m.leftImage = Img(m.left, "Image");
+		m.leftImage = Add<Image>("Image", m.left);
 		m.leftText = Label(m.left, "Name");
 		m.right = Rect(t, "Right", 400, 450);
-		m.rightImage = Img(m.right, "Image");
+		m.rightImage = Add<Image>("Image", m.right);
 		m.rightText = Label(m.right, "Name");
 		m.vs = Label(t, "Vs", "vs").rectTransform;
 	}
@@ -389,7 +389,7 @@ public static class MenuScene {
 		r.bonusText = Label(t, "Bonus");
 		Label(t, "TotalTitle", "Total");
 		r.totalText = Label(t, "Total");
-		r.medalImage = Img(t, "Medal");
+		r.medalImage = Add<Image>("Medal", t);
 		r.medals = Sprites(4);
 		return r;
 	}
@@ -479,7 +479,7 @@ public static class MenuScene {
 		TutorialMenu m = MenuOf<TutorialMenu>(menus, "Tutorial");
 		Transform t = m.transform;
 		m.pauseButton = pause;
-		Img(t, "Fade");
+		Add<Image>("Fade", t);
 		m.panel = Group(t, "Panel");
 		m.quitButton = Btn(t, "Quit", m.ExitTutorial, "Quit");
 		string[][] slides = {

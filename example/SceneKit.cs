@@ -20,11 +20,6 @@ public static class SceneKit {
 		return t;
 	}
 
-	public static Image Img(Transform parent, string name) {
-		Image i = Add<Image>(name, parent);
-		return i;
-	}
-
 	public static Button Btn(Transform parent, string name, Action onClick = null, string text = null) {
 		Button b = Add<Button>(name, parent);
 		b.gameObject.AddComponent<Image>();

@@ -4,25 +4,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 /// <summary>The single-player jobs, played through the start's scenes and commands as a player would.</summary>
 public class JobTests
 {
 	static RecordManager Records => RecordManager.sharedRecordManager;
 	static Control Game => UnityEngine.Object.FindObjectOfType<Control>();
-	static string Current => MenuControl.sharedMenu && MenuControl.sharedMenu.currentMenu ? MenuControl.sharedMenu.currentMenu.name : "";
 	static bool Overlay(string name) => MenuControl.sharedMenu.overlays.Cast<Menu>().Any(m => m && m.name == name);
 	static GameObject Find(string path) => SceneKit.FindPath(path);
-	static string TextAt(string path) => Find(path).GetComponent<Text>().text;
-
-	static void Do(params string[] lines)
-	{
-		foreach (string line in lines)
-		{
-			Program.Command(line);
-			EngineHost.Run(0.1f);
-		}
-	}
 
 	static void Reach(string menu, float seconds = 30)
 	{
@@ -156,8 +146,8 @@ public class JobTests
 
 		Do("tap Menus/Rounds/Viewer/Content/Arcade01");
 		Assert.True(first.selected);
-		Assert.Equal(medals[0].ToString(), TextAt("Menus/Rounds/Gold"));
-		Assert.Equal(medals[2].ToString(), TextAt("Menus/Rounds/Bronze"));
+		Assert.Equal(medals[0].ToString(), Text("Menus/Rounds/Gold"));
+		Assert.Equal(medals[2].ToString(), Text("Menus/Rounds/Bronze"));
 		Do("tap Menus/Rounds/Play");
 		Reach("Game");
 		Assert.Equal("arcade_01", PlayerPrefs.GetString("Round"));
@@ -185,7 +175,7 @@ public class JobTests
 		Assert.True(TestHost.StepUntil(() => Game.numTargetsUp > 0 && Game.player.puck != null, 15));
 		int up = Game.numTargetsUp;
 		Play(() => Game.numTargetsUp < up, 10);
-		Assert.True(int.Parse(TextAt("Menus/Game/Score/Score")) > 0);
+		Assert.True(int.Parse(Text("Menus/Game/Score/Score")) > 0);
 		Play(() => Current == "ResultSingle");
 	}
 
@@ -196,9 +186,9 @@ public class JobTests
 		Assert.True(TestHost.StepUntil(() => Game.numTargetsUp > 1 && Game.player.puck != null, 15));
 		int up = Game.numTargetsUp;
 		Play(() => Game.numTargetsUp < up, 10);
-		int score = int.Parse(TextAt("Menus/Game/Score/Score"));
-		Assert.True(TestHost.StepUntil(() => TextAt("Menus/Game/Round/Wave/Text") == "2/5", 30));
-		Assert.Equal(Math.Max(score - 2, 0).ToString(), TextAt("Menus/Game/Score/Score"));
+		int score = int.Parse(Text("Menus/Game/Score/Score"));
+		Assert.True(TestHost.StepUntil(() => Text("Menus/Game/Round/Wave/Text") == "2/5", 30));
+		Assert.Equal(Math.Max(score - 2, 0).ToString(), Text("Menus/Game/Score/Score"));
 	}
 
 	[Fact]
@@ -214,7 +204,7 @@ public class JobTests
 			return Current == "ResultSingle";
 		}, 40);
 		Assert.True(timeBonus);
-		Assert.Equal("Trial-01", TextAt("Menus/ResultSingle/Round"));
+		Assert.Equal("Trial-01", Text("Menus/ResultSingle/Round"));
 		Assert.True(TestHost.StepUntil(() => Find("Menus/ResultSingle/Buttons").GetComponent<CanvasGroup>().interactable, 20));
 		Do("tap Menus/ResultSingle/Buttons/Next");
 		Reach("Game");
@@ -230,7 +220,7 @@ public class JobTests
 		RoundRecord saved = Records.arcadeRecords[0];
 		Assert.True(saved.total > 0);
 		Assert.Equal(RoundRecord.GetMedal(saved.total, Records.arcadeMedals[0]), saved.medal);
-		Assert.Equal(saved.total.ToString("n0"), TextAt("Menus/ResultSingle/Total"));
+		Assert.Equal(saved.total.ToString("n0"), Text("Menus/ResultSingle/Total"));
 		ResultMenu result = Find("Menus/ResultSingle").GetComponent<ResultMenu>();
 		Assert.Same(result.medals[saved.medal], result.medalImage.sprite);
 
@@ -256,9 +246,9 @@ public class JobTests
 		Do("tap Menus/Game/Controls/Pause", "wait 1");
 		Assert.Equal("Pause", Current);
 		Assert.Equal(0f, Time.timeScale);
-		string time = TextAt("Menus/Game/Round/Time");
+		string time = Text("Menus/Game/Round/Time");
 		Do("wait 2", "tap Menus/Pause/Music");
-		Assert.Equal(time, TextAt("Menus/Game/Round/Time"));
+		Assert.Equal(time, Text("Menus/Game/Round/Time"));
 		Assert.Equal(0, PlayerPrefs.GetInt("Music"));
 		Do("tap Menus/Pause/Forfeit");
 		Reach("ResultForfeit");
@@ -317,7 +307,7 @@ public class JobTests
 		}
 		Assert.Equal(1f, Time.timeScale);
 		Play(() => Current == "ResultSingle", 40);
-		Assert.Equal("tutorial", TextAt("Menus/ResultSingle/Round"));
+		Assert.Equal("tutorial", Text("Menus/ResultSingle/Round"));
 		Assert.True(Find("Menus/ResultSingle/Message").activeSelf);
 		Assert.True(TestHost.StepUntil(() => Find("Menus/ResultSingle/Buttons").GetComponent<CanvasGroup>().interactable, 20));
 		Do("tap Menus/ResultSingle/Buttons/Replay");

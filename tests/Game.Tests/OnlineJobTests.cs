@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 // The online leaderboard jobs (DESIGN 7: 2, 7, 8, 10, 12), played through the start's commands.
 public class OnlineJobTests
@@ -22,23 +23,6 @@ public class OnlineJobTests
 	}
 
 	static string Me => PlayerPrefs.GetString("UserID");
-
-	static void Do(params string[] commands)
-	{
-		foreach (string command in commands)
-		{
-			Program.Command(command);
-			EngineHost.Run(0.1f);
-		}
-	}
-
-	static bool At(string menu)
-	{
-		MenuControl control = MenuControl.sharedMenu;
-		return control && control.currentMenu && control.currentMenu.name == menu;
-	}
-
-	static string Text(string path) => SceneKit.FindPath(path).GetComponent<Text>().text;
 
 	static PlayerList List(string menu) => SceneKit.FindPath("Menus/" + menu + "/Leaderboard").GetComponent<PlayerList>();
 
@@ -212,7 +196,7 @@ public class OnlineJobTests
 	public void RoundSelectShowsLocalAndTopListsAndFiltersFriends()
 	{
 		TestHost.Fresh();
-		for (int i = 1; i <= 12; i++) Seed("p" + i, 10000 - i);
+		for (int i = 1; i <= 30; i++) Seed("p" + i, 10000 - i);
 		Registered("me");
 		Php("AddScore.php", "userID=" + Me + "&total=5&medal=3&mode=0&level=0");
 		RecordManager.sharedRecordManager.AddFriend(new FriendData("p5", "p5"), true);
@@ -220,11 +204,13 @@ public class OnlineJobTests
 		PlayerList list = List("Rounds");
 		Assert.True(TestHost.StepUntil(() => Loaded(list)));
 		string[] local = Rows(list);
-		Assert.Equal("4 p4", local[0]);
-		Assert.Equal("13 me*", local.Last());
+		Assert.Equal("22 p22", local[0]);
+		Assert.Equal("31 me*", local.Last());
 		Do("wait 1", "tap Menus/Rounds/Leaderboard/Options/Viewport/Toggles/TopToggle");
 		Assert.True(TestHost.StepUntil(() => Loaded(list) && Rows(list)[0] == "1 p1"));
-		Assert.Equal(13, list.entries.Count);
+		// The first 25, then the player ranked below them.
+		Assert.Equal(26, list.entries.Count);
+		Assert.Equal("31 me*", Rows(list).Last());
 		Do("wait 1", "tap Menus/Rounds/Leaderboard/Options/Viewport/Toggles/FriendsToggle");
 		Assert.True(TestHost.StepUntil(() => Loaded(list) && list.entries.Count == 2));
 		Assert.Equal(new[] { "1 p5*", "2 me*" }, Rows(list));

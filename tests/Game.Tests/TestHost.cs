@@ -64,4 +64,21 @@ public static class TestHost
 		}
 		return true;
 	}
+
+	/// <summary>The start's commands, each followed by a tenth of a second.</summary>
+	public static void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Program.Command(command);
+			EngineHost.Run(0.1f);
+		}
+	}
+
+	public static string Current => MenuControl.sharedMenu && MenuControl.sharedMenu.currentMenu ? MenuControl.sharedMenu.currentMenu.name : "";
+
+	public static bool At(string menu) => Current == menu;
+
+	/// <summary>The text shown at a path of the start's scenes.</summary>
+	public static string Text(string path) => SceneKit.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestHost;
 
 // Versus (job 13) through FriendControl and the menus that call it, against the in-process tree.
 // Two players share the server: each has a data folder (prefs and records); Be() switches.
@@ -39,19 +40,6 @@ public class VersusTests
 		Do("touch 640 360", "touch 640 360");
 		Assert.True(TestHost.StepUntil(() => At("Main")));
 	}
-
-	static bool At(string menu) => MenuControl.sharedMenu.currentMenu != null && MenuControl.sharedMenu.currentMenu.name == menu;
-
-	static void Do(params string[] commands)
-	{
-		foreach (string command in commands)
-		{
-			Program.Command(command);
-			EngineHost.Run(0.1f);
-		}
-	}
-
-	static string Text(string path) => SceneKit.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 
 	// Opens the Vs screen (registers for matchmaking).
 	static void Be(string dir, string userID)
@@ -129,17 +117,6 @@ public class VersusTests
 		Assert.True(TestHost.StepUntil(() => Notice == "bob denied your challenge"));
 	}
 
-	[Fact]
-	public void AcceptedChallengeOpensTheRound()
-	{
-		AliceChallengesBob();
-		Be(bobDir, "bob");
-		Entry("alice").StatusAction(1);
-		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
-		Assert.Equal("alice", PlayerPrefs.GetString("Opponent"));
-		Assert.Contains("\"answer\":1", Tree("matches/alice_bob"));
-	}
-
 	// As Control does at the end of a versus round.
 	static ResultVsMenu Finish(string opponentID, int score)
 	{
@@ -162,22 +139,6 @@ public class VersusTests
 		// bob sees the completed round first: both totals are counted once.
 		Assert.True(TestHost.StepUntil(() => Tree("players/bob").Contains("\"losses\":1") && Tree("players/alice").Contains("\"wins\":1")));
 		Assert.True(Match("alice").HaveViewed());
-	}
-
-	[Fact]
-	public void ScoresOnBothSidesGiveWinAndLoss()
-	{
-		BothPlay();
-		Assert.DoesNotContain("wins", Tree("players/bob"));
-
-		Be(aliceDir, "alice");
-		Assert.Equal("results", Match("bob").GetStatus());
-		Assert.True(TestHost.StepUntil(() => Notice == "match against bob complete!"));
-		ResultVsMenu menu = MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
-		menu.GetResults("bob");
-		Assert.True(TestHost.StepUntil(() => Match("bob").HaveViewed()));
-		Assert.True(TestHost.StepUntil(() => RecordManager.sharedRecordManager.GetFriend("bob").wins == 1));
-		Assert.Contains("\"wins\":1", Tree("players/alice"));
 	}
 
 	[Fact]
@@ -261,6 +222,7 @@ public class VersusTests
 	public void ResultsFriendTheOpponentThenTheNoticeLeadsToTheWinAndTheBoardRanksIt()
 	{
 		BothPlay();
+		Assert.DoesNotContain("wins", Tree("players/bob"));
 		// bob, on his results: alice challenged him and is not his friend yet.
 		Do("tap Menus/ResultVs/Friend");
 		Assert.Equal("alice friended!", Text("Menus/Message/Text"));
@@ -278,8 +240,10 @@ public class VersusTests
 		FirebaseTree.Handle("PATCH", "/players/carl.json", new NameValueCollection(), "{\"name\":\"carl\",\"wins\":3,\"losses\":2}", out status);
 		ToMain(aliceDir, "alice", "alice");
 		Assert.True(TestHost.StepUntil(() => Notice == "match against bob complete!" && Badge == "1"));
+		Assert.Equal("results", Match("bob").GetStatus());
 		Do("tap Menus/NotificationBar/Notification/Follow");
 		Assert.True(TestHost.StepUntil(() => At("ResultVs") && RecordManager.sharedRecordManager.GetFriend("bob").wins == 1));
+		Assert.True(Match("bob").HaveViewed());
 		Do("wait 4", "tap Menus/SideBar/Notifications");
 		Assert.True(TestHost.StepUntil(() => At("Vs") && Vs.leaderboard.entries.Count == 3));
 		Assert.Equal(new[] { "1 carl 3 / 2", "2 alice 1 / 0", "3 bob 0 / 1" }, Board);
@@ -295,6 +259,8 @@ public class VersusTests
 		ToMain(bobDir, "bob", "bob");
 		Assert.True(TestHost.StepUntil(() => Notice == "alice challenged you" && Badge == "1"));
 		Do("tap Menus/NotificationBar/Notification/Follow");
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
+		Assert.Equal("alice", PlayerPrefs.GetString("Opponent"));
 		Assert.True(TestHost.StepUntil(() => UnityEngine.Object.FindObjectOfType<Control>() != null));
 		Assert.Contains("\"answer\":1", Tree("matches/alice_bob"));
 		Assert.Equal(1, Match("alice").record.answer);
