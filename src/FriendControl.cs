@@ -527,7 +527,6 @@ public class FriendControl : OnlineControl {
 		return match;
 	}
 
-	// Adds or updates the local match; an opponent who is not a friend keeps the data loaded for them.
 	// The menu's ResultsCallback re-reads the match, which gives an opponent who is not a friend
 	// a nameless FriendData: the loaded opponent is kept.
 	void ResultsCallback(GameRecord record, MatchRecord match, ResultVsMenu menu) {
@@ -538,6 +537,7 @@ public class FriendControl : OnlineControl {
 		}
 	}
 
+	// Adds or updates the local match; an opponent who is not a friend keeps the data loaded for them.
 	GameRecord StoreMatch(MatchRecord match) {
 		string opponentID = match.userA == PlayerPrefs.GetString("UserID") ? match.userB : match.userA;
 		GameRecord record = RecordManager.sharedRecordManager.GetMatch(opponentID);
