@@ -283,7 +283,8 @@ public class FriendControl : OnlineControl {
 			match.resultsB = results;
 		}
 		match.timeSinceAction = 0;
-		ResultsCallback(StoreMatch(match), match, menu);
+		StoreMatch(match);
+		menu.ResultsCallback(match);
 	}
 
 	public IEnumerator GetResults(string userID, string opponentID, ResultVsMenu menu) {
@@ -294,7 +295,8 @@ public class FriendControl : OnlineControl {
 			menu.ResultError();
 			yield break;
 		}
-		ResultsCallback(StoreMatch(match), match, menu);
+		StoreMatch(match);
+		menu.ResultsCallback(match);
 	}
 
 	public IEnumerator ResultsViewed(string userID, string opponentID, ResultVsMenu menu, int answer) {
@@ -527,17 +529,7 @@ public class FriendControl : OnlineControl {
 		return match;
 	}
 
-	// The menu's ResultsCallback re-reads the match, which gives an opponent who is not a friend
-	// a nameless FriendData: the loaded opponent is kept.
-	void ResultsCallback(GameRecord record, MatchRecord match, ResultVsMenu menu) {
-		FriendData opponent = record.opponent;
-		menu.ResultsCallback(match);
-		if(record.opponent.name == null) {
-			record.opponent = opponent;
-		}
-	}
-
-	// Adds or updates the local match; an opponent who is not a friend keeps the data loaded for them.
+	// Adds or updates the local match.
 	GameRecord StoreMatch(MatchRecord match) {
 		string opponentID = match.userA == PlayerPrefs.GetString("UserID") ? match.userB : match.userA;
 		GameRecord record = RecordManager.sharedRecordManager.GetMatch(opponentID);
@@ -545,11 +537,7 @@ public class FriendControl : OnlineControl {
 			record = new GameRecord(match);
 			RecordManager.sharedRecordManager.vsRecords.Add(record);
 		} else {
-			FriendData opponent = record.opponent;
 			record.UpdateFromMatch(match);
-			if(record.opponent.name == null) {
-				record.opponent = opponent;
-			}
 		}
 		RecordManager.sharedRecordManager.SaveRecords();
 		return record;

@@ -157,7 +157,13 @@ public class GameRecord
             result = StringToRoundRecord(record.resultsB);
             resultOpponent = StringToRoundRecord(record.resultsA);
         }
+        FriendData loaded = opponent;
         opponent = RecordManager.sharedRecordManager.GetFriend(opponentID);
+        // An opponent who is not a friend keeps the data loaded for them.
+        if(opponent == null && loaded != null && loaded.userID == opponentID)
+        {
+            opponent = loaded;
+        }
         
         //opponent may not be instantiated when using shared record manager.. 
         if(opponent == null)
