@@ -389,6 +389,7 @@ public class Control : MonoBehaviour
 			// their timer ends.
 			if(currentSet == (Round.current.targetSets.Count-1)
 				&& gameType != GameType.TRIAL
+				&& gameType != GameType.VS
 				&& (gameType != GameType.TUTORIAL
 					|| ((MenuControl.sharedMenu.GetMenu("Tutorial") as Menu).GetComponent<TutorialMenu>().prevSlide == TutorialMenu.SlideType.TEST)
 					)
@@ -675,7 +676,7 @@ public class Control : MonoBehaviour
 			int i = Round.current.targetSets.Count;
 			int maxAttempt = 10;
 			// Rerolls the set until it differs from the previous one, up to 10 tries; with a
-			// single set the current index is reused.
+			// single set that set is reused.
 			for(i = prevSet = currentSet;
 				i == prevSet
 				&& Round.current.targetSets.Count > 1
@@ -685,7 +686,7 @@ public class Control : MonoBehaviour
 			{
 				//exit for loop
 			}
-			SpawnSet(i);
+			SpawnSet(Mathf.Max(i, 0));
 			UpdateWaveText();
 		}
 		else if(gameType == GameType.ARCADE)
@@ -713,7 +714,7 @@ public class Control : MonoBehaviour
 			case TutorialMenu.SlideType.SCORING:
 				// The scoring slide cycles sets 0, 1 and 2; each other slide loops through its own
 				// block of three sets.
-				SpawnSet(currentSet % 3);
+				SpawnSet(Fnc.ClampIncrLoop(currentSet, 0, 2));
 				currentSet++;
 				break;
 			case TutorialMenu.SlideType.GOALIE1:
@@ -782,7 +783,7 @@ public class Control : MonoBehaviour
 		foreach(Target target in activeTargets)
 		{
 			target.Reset();
-			if(gameType == GameType.TRIAL)
+			if(gameType == GameType.TRIAL || gameType == GameType.VS)
 			{
 				if(target == timeBonusTarget)
 					timeBonusTarget = null;
@@ -1280,7 +1281,7 @@ public class Control : MonoBehaviour
 		{
 			if(target == null || target.hit)
 			{
-				if(gameType == GameType.TRIAL)
+				if(gameType == GameType.TRIAL || gameType == GameType.VS)
 				{
 					if(target == timeBonusTarget)
 					{

@@ -321,6 +321,7 @@ public class Friend : ListEntry{
 			UnFriendMe();
 		} else if( operation > 0 && friend ){//friend
 			success = FriendMe();
+			amFriend = success;
 			// When the row is a plain add (operation 1), a failed menu.Friend returns false.
 			// ToggleFriendship then skips ChangeMade and Deselect.
 			if( operation == 1 ){
@@ -470,7 +471,7 @@ public class Friend : ListEntry{
 	}
 
 	public void ColorsUpdate( float value ){
-		colors.alpha = 1;
+		colors.alpha = value;
 	}
 
 	public void FadeProfile(){

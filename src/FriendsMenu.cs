@@ -246,7 +246,9 @@ public class FriendsMenu : MonoBehaviour
 				}else{	
 					// Social contacts are filtered locally over the loaded data; other screens
 					// query the server.
-					LoadFriends( SearchFriends(data, search), true );
+					FriendData[] contacts = data;
+					LoadFriends( SearchFriends(contacts, search), true );
+					data = contacts;
 					SetBack();
 				}
 				break;
@@ -396,7 +398,7 @@ public class FriendsMenu : MonoBehaviour
 	public FriendData[] SearchFriends( FriendData[] friends, string search ){
 		ArrayList entries = new ArrayList();
 		
-		foreach(FriendData data in friends){
+		foreach(FriendData data in friends ?? new FriendData[0]){
 			// The search term is already lower-case, so matching ignores case both ways; results
 			// are sorted by name.
 			if(data.name.ToLower().Contains(search)){

@@ -63,6 +63,7 @@ public class Goalie : MonoBehaviour
 				transform.localEulerAngles = new Vector3 (-90, 0, 0);
 				iTween.RotateTo (gameObject, iTween.Hash ("x", 0, "time", 0.25f, "easetype", "easeOutBack", "oncompletetarget", gameObject, "oncomplete", "GoalieUp"));
 				up = true;
+				activeTimer.Start ();
 			} else {
 				// In the editor the goalie is posed upright right away, with no tween or pooling.
 				transform.localEulerAngles = new Vector3 (0, 180, 0);

@@ -57,6 +57,7 @@ public class Leader : ListEntry {
         }
         else{
             // medal indexes medals directly, so it must lie within the array bounds.
+            medalImage.enabled = true;
             medalImage.sprite = medals[leaderData.medal];
             scoreText.text = string.Format("{0:n0}",leaderData.total);
         }

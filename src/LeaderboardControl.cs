@@ -15,6 +15,8 @@ public class LeaderboardControl : OnlineControl {
 	private Control.GameType gameType;
 	private int level;
 	private OnlineRecord recordToPost;
+	private int syncing;
+	private bool syncFailed;
 
 	private string RankURL = "http://scores.example/php/SnipeShow/GetRank.php?";
 	private string RankVsURL = "http://scores.example/php/SnipeShow/Vs/GetRankVs.php?";
@@ -126,7 +128,7 @@ public class LeaderboardControl : OnlineControl {
 			if(settings && !init) {
 				settings.ClearSuccess();
 			}
-		} else if(MenuControl.sharedMenu.currentMenu is LoadingMenu) {
+		} else if(MenuControl.sharedMenu.currentMenu is LoadingMenu || MenuControl.sharedMenu.currentMenu is RoundsMenu) {
 			if(ClearPost.error != null) {
 				SyncError();
 			} else {
@@ -151,6 +153,8 @@ public class LeaderboardControl : OnlineControl {
 			return;
 		}
 
+		syncing = records.Count;
+		syncFailed = false;
 		for(int i = 0; i < records.Count; i++) {
 			OnlineRecord record = records[i] as OnlineRecord;
 
@@ -166,6 +170,8 @@ public class LeaderboardControl : OnlineControl {
 			return;
 		}
 
+		syncing = records.Count;
+		syncFailed = false;
 		for(int i = 0; i < records.Count; i++) {		
 			OnlineRecord record = records[i] as OnlineRecord;
 			
@@ -180,7 +186,10 @@ public class LeaderboardControl : OnlineControl {
 		
 		WWW ScorePost = new WWW(AddScoreURL + "userID=" + WWW.EscapeURL(record.userID) + "&total=" + record.total + "&medal=" + record.medal + "&mode=" + record.mode + "&level=" + record.level + "&hash="+hash);
 		yield return ScorePost;
-		if(ScorePost.error == null){
+		// The uploads run at once: the one that ends last reports, an error if any of them failed.
+		syncFailed |= ScorePost.error != null;
+		lastOne = --syncing == 0;
+		if(!syncFailed){
 			if(lastOne) {
 				SyncSuccess();
 			}
@@ -197,7 +206,9 @@ public class LeaderboardControl : OnlineControl {
 		
 		WWW ScorePost = new WWW(UpdateScoreURL + "userID=" + WWW.EscapeURL(record.userID) + "&total=" + record.total + "&medal=" + record.medal + "&mode=" + record.mode + "&level=" + record.level + "&hash="+hash);
 		yield return ScorePost;
-		if(ScorePost.error == null){
+		syncFailed |= ScorePost.error != null;
+		lastOne = --syncing == 0;
+		if(!syncFailed){
 			if(lastOne) {
 				SyncSuccess();
 			}
@@ -282,7 +293,7 @@ public class LeaderboardControl : OnlineControl {
 			}
 		} else {			
 			Error("adding score");
-			RecordManager.sharedRecordManager.UnsavedRecord(recordToPost);
+			RecordManager.sharedRecordManager.UnsavedRecord(record);
 		}
 
 		ScorePosted();
@@ -577,6 +588,15 @@ public class LeaderboardControl : OnlineControl {
 				}
 
 				break;
+			}
+		}
+
+		for(int m = 0; m < 2; m++) {
+			RoundRecord[] local = m == 0 ? RecordManager.sharedRecordManager.arcadeRecords : RecordManager.sharedRecordManager.trialRecords;
+			for(int i = 0; i < local.Length; i++) {
+				if(checkForMissingRecords[m][i] == 0 && local[i].total != 0) {
+					newRecords.Add(new OnlineRecord(local[i]));
+				}
 			}
 		}
 

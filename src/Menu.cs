@@ -98,7 +98,7 @@ public class Menu : MonoBehaviour {
 
 	public virtual void Leave(){
 		group.interactable = false;
-        TransitionType type = transitionIn;
+        TransitionType type = transitionOut;
         if (overrideType != TransitionType.EMPTY)
         {
             type = overrideType;

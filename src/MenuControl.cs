@@ -74,7 +74,7 @@ public class MenuControl : MonoBehaviour {
 	void Start () {
 		// _sharedMenu is only set by the sharedMenu getter, so this check destroys a later copy
 		// only once some code has already read sharedMenu.
-		if (_sharedMenu != null){
+		if (_sharedMenu != null && _sharedMenu != this){
 			Destroy(gameObject);
 			return;
 		}
@@ -223,14 +223,14 @@ public class MenuControl : MonoBehaviour {
 		}
 		if (currentMenu && nextMenu != loadingMenu){
 			currentMenu.overrideFade = 0;
-			currentMenu.overrideType = Menu.TransitionType.EMPTY;
+			currentMenu.overrideType = Menu.TransitionType.NONE;
 			currentMenu.Leave();	
 		}
 		prevMenu = currentMenu;
 		if (nextMenu){
 			currentMenu = nextMenu;
 			currentMenu.overrideFade = 0;
-			currentMenu.overrideType = Menu.TransitionType.EMPTY;
+			currentMenu.overrideType = Menu.TransitionType.NONE;
 			currentMenu.Enter();
 		}
 

@@ -151,8 +151,9 @@ public class MessageMenu : Menu {
 		iTween.Stop(gameObject);
 		base.Enter ();
 		if (confirmButton != null){
-			// The listeners are removed in LeaveEnd, so each Enter adds exactly one Close
-			// listener.
+			// The listeners are removed in LeaveEnd, and here too since the Stop above cancels a
+			// pending LeaveEnd, so each Enter leaves exactly one Close listener.
+			confirmButton.onClick.RemoveAllListeners();
 			confirmButton.onClick.AddListener(()=>
 				{
 					Close();

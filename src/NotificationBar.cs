@@ -56,6 +56,8 @@ public class NotificationBar : Menu {
 
 	public override void LeaveEnd(){
 		base.LeaveEnd ();
+		// The bar is now inactive, so the fade that Leave's Dismiss started never sends ShowNext.
+		ShowNext();
 	}
 
 	public void FollowNotification(){
@@ -216,7 +218,9 @@ public class NotificationBar : Menu {
 			}
 		}
 		
-		// Shows the head of the queue right away, even while another notification is still up.
-		ShowNext();
+		// Shows the head of the queue right away unless another notification is still up; its
+		// dismissal shows the next.
+		if (!notificationPopped)
+			ShowNext();
 	}
 }

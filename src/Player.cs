@@ -165,6 +165,7 @@ public class Player : MonoBehaviour {
 		puck.transform.localPosition = Vector3.zero;
 
 		animator.SetFloat("Cradle", 1);
+		cradleBonusTimer.Start();
 	}
 
 	public bool BeginCradle(){

@@ -194,8 +194,8 @@ public class PlayerList : MonoBehaviour {
 				float num = Mathf.Clamp(i - 3, 0, float.PositiveInfinity);
 				// ScrollRect's vertical position runs from 1 at the top to 0 at the bottom, hence
 				// 1 minus the fraction. With six or fewer entries the divisor is zero or negative,
-				// and the clamp takes the result to 0 or 1.
-				scrollPos = 1 - Mathf.Clamp(num / (entries.Count - 6), 0, 1);
+				// and the clamp takes the result to 0 or 1; num 0 is not divided, as 0/0 is NaN.
+				scrollPos = 1 - Mathf.Clamp(num == 0 ? 0 : num / (entries.Count - 6), 0, 1);
 			}
 			
 			if (RecordManager.sharedRecordManager.NameIsFriend(leaderData[i].name) || RecordManager.sharedRecordManager.MatchExists(leaderData[i].name)) {
@@ -408,8 +408,7 @@ public class PlayerList : MonoBehaviour {
 	}
 	
 	public void Reload() {
-		toggles.interactable = false;
-		buttons.interactable = false;
+		DisableGroups();
 		
 		reloading = true;
 		

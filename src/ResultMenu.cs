@@ -682,7 +682,7 @@ public class ResultMenu : Menu {
 			medalValues = RecordManager.sharedRecordManager.trialMedals[index];
 		}
 		
-		if(medalTexts.Length == 0) return;
+		if(medalTexts.Length == 0 || gameType == Control.GameType.TUTORIAL) return;
 		
 		for(int i=0; i<3; i++){
 			medalTexts[i].text = medalValues[i].ToString();

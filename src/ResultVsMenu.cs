@@ -101,14 +101,17 @@ public class ResultVsMenu: Menu {
 		
 		opponentID = _opponentID;
 		record = RecordManager.sharedRecordManager.GetMatch(opponentID);
+		// With no match stored, record stays null and EnterEnd shows the error; the round just
+		// played gives the level.
+		int level = record != null ? record.record.level : Round.current.roundIndex;
 		// This is true only if neither side had viewed the match before. It decides whether the
 		// win/loss counts are sent for both players in Won and Lost.
-		firstViewed = !record.HaveViewed() && !record.TheyViewed();
-		tempAnswer = record.record.answer;
+		firstViewed = record != null && !record.HaveViewed() && !record.TheyViewed();
+		tempAnswer = record != null ? record.record.answer : -1;
 		
 		// The level is stored zero-based and shown one-based with two digits, so level 4 shows as
 		// "Arcade-05".
-		menus[0].SetTitle((record.record.mode==0?"Arcade":"Trial")+"-"+(record.record.level+1).ToString ("00"));
+		menus[0].SetTitle((type==Control.GameType.ARCADE?"Arcade":"Trial")+"-"+(level+1).ToString ("00"));
 		
 		playerText.text = PlayerPrefs.GetString("Name");
 		
@@ -117,14 +120,12 @@ public class ResultVsMenu: Menu {
 		}
 		opponentText.text = opponentName;
 		
-		if(!RecordManager.sharedRecordManager.FriendExists(opponentID)) {
-			friendButton.gameObject.SetActive(true);
-		}
+		friendButton.gameObject.SetActive(record != null && !RecordManager.sharedRecordManager.FriendExists(opponentID));
 		
 		this.gameType = type;
 		
 		if(gameType == Control.GameType.ARCADE) {
-			menus[0].ShowArcadeResults(record.record.level, score, accuracy, bonus, true);
+			menus[0].ShowArcadeResults(level, score, accuracy, bonus, true);
 			// An all-zero arcade result leaves the opponent's loading bar running.
 			if(score != 0 || accuracy != 0 || bonus != 0) {
 				loadingBars[1].Complete(0);
@@ -132,7 +133,7 @@ public class ResultVsMenu: Menu {
 			
 			menus[1].EmptyTexts();
 		}else{
-			menus[0].ShowTrialResults(record.record.level, score, accuracy, bonus, true);
+			menus[0].ShowTrialResults(level, score, accuracy, bonus, true);
 			
 			menus[1].EmptyTexts();
 		}
@@ -141,12 +142,13 @@ public class ResultVsMenu: Menu {
 	public void GetResults(string _opponentID) {
 		opponentID = _opponentID;
 		record = RecordManager.sharedRecordManager.GetMatch(opponentID);
+		// As in ShowResults; with no match stored, record stays null and EnterEnd shows the error.
+		firstViewed = record != null && !record.HaveViewed() && !record.TheyViewed();
 		
-		// The conditional covers only the "Trial_" branch, so an arcade match shows just "Arcade"
-		// with no level number.
-		menus[0].SetTitle(record.record.mode==0?"Arcade":"Trial_"+record.record.level.ToString("00"));
+		// As in ShowResults, level 4 shows as "Arcade-05".
+		menus[0].SetTitle(record == null ? string.Empty : (record.record.mode==0?"Arcade":"Trial")+"-"+(record.record.level+1).ToString("00"));
 		
-		tempAnswer = record.record.answer;
+		tempAnswer = record != null ? record.record.answer : -1;
 		
 		playerText.text = PlayerPrefs.GetString("Name");
 		
@@ -155,12 +157,10 @@ public class ResultVsMenu: Menu {
 		}
 		opponentText.text = opponentName;
 		
-		if(!RecordManager.sharedRecordManager.FriendExists(opponentID)) {
-			friendButton.gameObject.SetActive(true);
-		}
+		friendButton.gameObject.SetActive(record != null && !RecordManager.sharedRecordManager.FriendExists(opponentID));
 		
 		getResults = true;
-		gameType = record.record.mode==0?Control.GameType.ARCADE:Control.GameType.TRIAL;
+		gameType = record == null || record.record.mode==0?Control.GameType.ARCADE:Control.GameType.TRIAL;
 		if(gameType == Control.GameType.ARCADE) {
 			menus[0].EmptyTexts();
 			menus[1].EmptyTexts();
@@ -249,7 +249,7 @@ public class ResultVsMenu: Menu {
 		tally++;
 		if(tally == 2) {
 			ShowButtons ();
-			if(record.resultOpponent != null) {
+			if(record != null && record.resultOpponent != null) {
 				// The outcome is decided only when both totals are known. With no opponent result,
 				// no win, loss or tie is shown.
 				if(menus[0].total > menus[1].total) {
@@ -261,7 +261,7 @@ public class ResultVsMenu: Menu {
 				}
 			}
 		}
-		return !(record.resultOpponent == null);
+		return !(record == null || record.resultOpponent == null);
 	}
 	
 	public void ShowButtons() {
@@ -374,10 +374,11 @@ public class ResultVsMenu: Menu {
 	public void Rematch() {
 		
 		// If the opponent has not viewed the match and this player is not answering a request
-		// (answer 2), a new rematch is issued. Otherwise answer 1 or 2 picks the follow-up call.
+		// (answer 2), a new rematch is issued. Otherwise answer 2 accepts the request, and any other
+		// answer starts the next round.
 		if(!record.TheyViewed() && tempAnswer != 2) {
 			StartCoroutine(FriendControl.sharedControl.RematchPre(PlayerPrefs.GetString("UserID"),opponentID, this));
-		}else if (tempAnswer == 1) {
+		}else if (tempAnswer != 2) {
 			StartCoroutine(FriendControl.sharedControl.RematchPost(PlayerPrefs.GetString("UserID"),record.opponent,this));
 		}else if (tempAnswer == 2) {
 			StartCoroutine(FriendControl.sharedControl.AnswerRematch(PlayerPrefs.GetString("UserID"),opponentID,this));

@@ -89,13 +89,10 @@ public class Round
 	}
 
 	/// <summary>
-	/// Raises the set's goalie, then flips a target at every named slot. A negative index builds
-	/// nothing: the tutorial's scoring slide asks for set currentSet % 3 with currentSet still -1.
+	/// Raises the set's goalie, then flips a target at every named slot.
 	/// </summary>
 	public void BuildSet(int setIndex)
 	{
-		if (setIndex < 0)
-			return;
 		Control control = UnityEngine.Object.FindObjectOfType<Control>();
 		TargetSet set = targetSets[setIndex];
 		if (set.goalie >= 0)

@@ -182,13 +182,13 @@ public class RoundOption : MonoBehaviour {
 		record = _record;
 		
 		// In the lite build, rounds past index 19 show red text.
-		if(LiteUpgrade.lite && record.index > 19) {
+		if(LiteUpgrade.lite && record != null && record.index > 19) {
 			text.color = Color.red;
 		}else{
 			text.color = new Color(1, 128f/255, 64f/255);
 		}
 		
-		medalNumber = RoundRecord.GetMedalForMode(record.total, (int)record.mode, record.index);
+		medalNumber = record == null ? 3 : RoundRecord.GetMedalForMode(record.total, (int)record.mode, record.index);
 		
 		if(record != null) {
 			// A medal number of 3 or more means no medal was earned. Such tiles stay locked unless

@@ -21,6 +21,7 @@ public class RoundViewer : MonoBehaviour {
 	private int prevScrollIndex;
 	private int autoSelect = -1;
 	private Timer scrollCheck = new Timer(0.5f, false);
+	private IEnumerator updating;
 	private ScrollRect _scroll;
 	private RoundsMenu _menu;
 
@@ -150,21 +151,24 @@ public class RoundViewer : MonoBehaviour {
 				print("Error, wrapper contains no option");
 				continue;
 			}
-			if(aOption.index < fromIndex || aOption.index > toIndex) toDespawn.Add(aOption.index);
+			if((aOption.index < fromIndex || aOption.index > toIndex) && !toDespawn.Contains(aOption.index)) toDespawn.Add(aOption.index);
 		}
 		for(int i = 0; i < activeOptions.Count; i++) {
 			RoundOptionWrapper aOption = activeOptions[i] as RoundOptionWrapper;
 			int index = aOption.index;
-			if(index < fromIndex || index > toIndex) toDespawn.Add(index);
+			if((index < fromIndex || index > toIndex) && !toDespawn.Contains(index)) toDespawn.Add(index);
 		}
 
 		for(int i = fromIndex; i <= toIndex; i++) {
 			// Only wrappers without an option are queued, so already visible rounds are not
-			// spawned twice.
-			if(optionWrappers[i].option == null) toSpawn.Add(i);
+			// spawned twice; a despawn still queued for a round back in range is dropped.
+			toDespawn.Remove(i);
+			if(optionWrappers[i].option == null && !toSpawn.Contains(i)) toSpawn.Add(i);
 		}
 
-		StartCoroutine(UpdateList());
+		// One chain of UpdateList runs at a time: the running one is stopped first.
+		if(updating != null) StopCoroutine(updating);
+		StartCoroutine(updating = UpdateList());
 	}
 	
 	public IEnumerator UpdateList() {
@@ -178,7 +182,7 @@ public class RoundViewer : MonoBehaviour {
 			toDespawn.RemoveAt(0);
 		}
 		yield return new WaitForSeconds(0.05f);
-		StartCoroutine(UpdateList());
+		StartCoroutine(updating = UpdateList());
 	}
 
 	public void SpawnOption(int i) {
@@ -231,9 +235,9 @@ public class RoundViewer : MonoBehaviour {
 	}
 
 	public float ScrollPosition(int index) {
-		// Uses rows minus 2 as the scrollable range. For example, 8 wrappers make 4 rows, so count
-		// is 2 and index 1 maps to position 0.5.
-		float count = Mathf.Ceil(optionWrappers.Length / 2f) - 2;
+		// Uses rows minus 2, at least 1, as the scrollable range. For example, 8 wrappers make 4
+		// rows, so count is 2 and index 1 maps to position 0.5.
+		float count = Mathf.Clamp(Mathf.Ceil(optionWrappers.Length / 2f) - 2, 1, Mathf.Infinity);
 		return 1 - Mathf.Clamp((float)index / count, 0, 1);
 	}
 

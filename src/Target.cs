@@ -71,7 +71,7 @@ public class Target : MonoBehaviour
 
     public int targetValue
     {
-        get { return 1; }
+        get { return _targetValue; }
         set { _targetValue = value; }
     }
     public int priority

@@ -137,6 +137,7 @@ public class GameRecord
         record.resultsB = "nothing";
         record.resultsViewedA = false;
         record.resultsViewedB = false;
+        result = resultOpponent = null;
     }
     public void UpdateFromMatch(MatchRecord _record)
     {

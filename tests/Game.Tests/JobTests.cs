@@ -79,6 +79,8 @@ public class JobTests
 	{
 		string dir = TestHost.Fresh();
 		MenuScene.Register();
+		// Another script reads sharedMenu before MenuControl's Start: the one controller stays.
+		EngineHost.RegisterScene("Menu", 0, () => { MenuScene.BuildMenu(); _ = MenuControl.sharedMenu; });
 		SceneManager.LoadScene("Menu");
 		EngineHost.Run(0.5f);
 		Assert.Equal("Loading", Current);
@@ -143,6 +145,14 @@ public class JobTests
 		Assert.True(first.medal.enabled);
 		Assert.False(Find("Menus/Rounds/Viewer/Content/Arcade02").GetComponent<RoundOption>().locked);
 		Assert.True(Find("Menus/Rounds/Viewer/Content/Arcade03").GetComponent<RoundOption>().locked);
+		// Two rows only: the view rests at the top.
+		RoundViewer viewer = Find("Menus/Rounds/Viewer").GetComponent<RoundViewer>();
+		Assert.Equal(1f, viewer.scroll.verticalNormalizedPosition);
+		// A tile given no record says so and stays locked.
+		RoundOption spare = UnityEngine.Object.Instantiate(viewer.roundOptionRef).GetComponent<RoundOption>();
+		spare.Initialize("arcade_01", null);
+		Assert.Equal("Error", spare.score.text);
+		Assert.True(spare.locked);
 
 		Do("tap Menus/Rounds/Viewer/Content/Arcade01");
 		Assert.True(first.selected);
@@ -166,6 +176,14 @@ public class JobTests
 		Do("scroll Menus/Rounds/Viewer 0", "wait 2", "tap Menus/Rounds/Viewer/Content/Trial21");
 		Assert.True(Overlay("LiteUpgrade"));
 		Assert.NotEqual(20, Find("Menus/Rounds").GetComponent<RoundsMenu>().currentOption);
+		// Scrolled away and at once back: each round of the rows in view has one tile.
+		Do("tap Menus/LiteUpgrade/Close", "scroll Menus/Rounds/Viewer 1", "wait 3", "scroll Menus/Rounds/Viewer 0", "wait 0.5", "scroll Menus/Rounds/Viewer 1", "wait 3");
+		Transform content = Find("Menus/Rounds/Viewer/Content").transform;
+		Assert.Equal(Enumerable.Range(1, 10).Select(i => "Trial" + i.ToString("00")), content.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.StartsWith("Trial")).OrderBy(t => t));
+		// A sync rebuilds the grid through one update chain: one tile at once, then one per 0.05 s.
+		Find("Menus/Rounds").GetComponent<RoundsMenu>().SyncComplete();
+		EngineHost.Step(0.06f);
+		Assert.Equal(2, content.childCount);
 	}
 
 	[Fact]
@@ -209,6 +227,28 @@ public class JobTests
 		Do("tap Menus/ResultSingle/Buttons/Next");
 		Reach("Game");
 		Assert.Equal("trial_02", PlayerPrefs.GetString("Round"));
+	}
+
+	[Fact]
+	public void VersusRoundOfOneSetBuildsItAndFreesTheTimeBonusSlot()
+	{
+		ToMain();
+		MenuControl.sharedMenu.GetMenu("Play").GetComponent<PlayMenu>().PlayVS();
+		Reach("Game");
+		Assert.Equal(Control.GameType.VS, Game.gameType);
+		Round.current.targetSets.RemoveRange(1, Round.current.targetSets.Count - 1);
+		Assert.True(TestHost.StepUntil(() => Game.numTargetsUp > 0, 15));
+		// A hit time bonus frees its slot, so a later wave brings another.
+		int bonuses = 0;
+		bool shown = false;
+		Play(() =>
+		{
+			bool now = Game.activeTargets.Cast<Target>().Any(x => x && x.timeBonus > 0 && !x.hit);
+			bonuses += now && !shown ? 1 : 0;
+			shown = now;
+			return bonuses == 2 || Current != "Game";
+		}, 40);
+		Assert.Equal(2, bonuses);
 	}
 
 	[Fact]
@@ -302,8 +342,19 @@ public class JobTests
 			if (slide == TutorialMenu.SlideType.SHOOTING)
 				Do("tap Menus/Tutorial/Panel/Shooting/Go");
 			Do("wait 1", "tap Menus/Tutorial/Panel/" + tutorial.slides[(int)slide].name + "/Go");
+			// A goalie left standing drops after 5 s.
+			if (slide == TutorialMenu.SlideType.GOALIE1)
+				Assert.True(TestHost.StepUntil(() => Game.goalie.up, 10) && TestHost.StepUntil(() => !Game.goalie.up, 6));
+			// Once broken, a reinforced target scores 3 times the multiplier.
+			int shown = -1;
 			if (slide < TutorialMenu.SlideType.TEST)
-				Play(() => tutorial.currentSlide != slide, 60);
+				Play(() =>
+				{
+					int now = int.Parse(Text("Menus/Game/Score/Score").Replace(",", ""));
+					Assert.True(slide != TutorialMenu.SlideType.REINFORCED || shown < 0 || (now - shown) % 3 == 0, "scored " + (now - shown));
+					shown = now;
+					return tutorial.currentSlide != slide;
+				}, 60);
 		}
 		Assert.Equal(1f, Time.timeScale);
 		Play(() => Current == "ResultSingle", 40);

@@ -31,6 +31,40 @@ public class OnlineJobTests
 
 	static bool Loaded(PlayerList list) => list.entries.Count > 0 || list.errorText.text != "";
 
+	// Records to sync while the server is down: the first upload reaches a listener that answers
+	// it with an error, and the server is back by the time the last one is read.
+	class Reconnecting : System.Collections.ArrayList
+	{
+		System.Net.Sockets.TcpListener refusing;
+
+		public override object this[int index]
+		{
+			get
+			{
+				if (index == 0 && refusing == null && !TestHost.Server.Running)
+				{
+					refusing = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, TestHost.Server.Port);
+					refusing.Start();
+				}
+				if (index == Count - 1 && refusing != null)
+				{
+					using (System.Net.Sockets.TcpClient upload = refusing.AcceptTcpClient())
+					{
+						System.IO.StreamReader request = new System.IO.StreamReader(upload.GetStream());
+						while (request.ReadLine() != "") { }
+						byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 503 Unavailable\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+						upload.GetStream().Write(answer, 0, answer.Length);
+					}
+					refusing.Stop();
+					refusing = null;
+					TestHost.Server.Start();
+				}
+				return base[index];
+			}
+			set { base[index] = value; }
+		}
+	}
+
 	// The start: splash, intro skipped.
 	static void Boot()
 	{
@@ -164,6 +198,15 @@ public class OnlineJobTests
 		ToMenus();
 		Do("tap Menus/Main/Arcade", "wait 2");
 		Assert.Single(RecordManager.sharedRecordManager.unsavedRecords);
+		// The connection comes back during a sync, after the first upload failed: the sync says so
+		// and keeps the records (the second an older, lower score of the same round).
+		TestHost.Server.Stop();
+		OnlineRecord kept = (OnlineRecord)RecordManager.sharedRecordManager.unsavedRecords[0];
+		RecordManager.sharedRecordManager.unsavedRecords = new Reconnecting { kept, new OnlineRecord { userID = Me, total = 1, medal = 3 } };
+		Do("tap Menus/Rounds/Sync");
+		Assert.True(TestHost.StepUntil(() => Text("Menus/Message/Text") == "Error syncing data"));
+		Assert.Equal(2, RecordManager.sharedRecordManager.unsavedRecords.Count);
+		Do("wait 1", "tap Menus/Message/Confirm");
 		Do("tap Menus/Rounds/Sync");
 		Assert.True(TestHost.StepUntil(() => RecordManager.sharedRecordManager.unsavedRecords.Count == 0));
 		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.overlays.Count == 0));
@@ -215,6 +258,20 @@ public class OnlineJobTests
 		Assert.True(TestHost.StepUntil(() => Loaded(list) && list.entries.Count == 2));
 		Assert.Equal(new[] { "1 p5*", "2 me*" }, Rows(list));
 		Assert.Equal(1, PlayerPrefs.GetInt("ShowFriends"));
+		// A list without a button group reloads from its toggle; six rows with the player on top
+		// rest at the top.
+		Php("AddScore.php", "userID=" + Me + "&total=20000&medal=3&mode=0&level=0");
+		for (int i = 1; i <= 4; i++) RecordManager.sharedRecordManager.AddFriend(new FriendData("p" + i, "p" + i), true);
+		list.buttons = null;
+		Do("wait 1", "tap Menus/Rounds/Leaderboard/Options/Viewport/Toggles/TopToggle");
+		Assert.True(TestHost.StepUntil(() => Loaded(list) && list.entries.Count == 6));
+		Assert.Equal("1 me*", Rows(list)[0]);
+		Assert.Equal(1f, list.transform.Find("Entries").GetComponent<ScrollRect>().verticalNormalizedPosition);
+		// A row shown with online data and then offline data shows its medal again.
+		Leader row = (Leader)list.entries[0];
+		row.Initialize(new LeaderData(0, 1, "me", 5) { online = true });
+		row.Initialize(new LeaderData(0, 1, "me", 5));
+		Assert.True(row.medalImage.enabled);
 	}
 
 	[Fact]
@@ -262,5 +319,9 @@ public class OnlineJobTests
 		Assert.True(TestHost.StepUntil(() => At("Main")));
 		Assert.Equal(1, PlayerPrefs.GetInt("ClearData"));
 		TestHost.Server.Start();
+		// The round select's Sync does the waiting clear and closes its message.
+		Do("tap Menus/Main/Arcade", "wait 2", "tap Menus/Rounds/Sync");
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.overlays.Count == 0));
+		Assert.Equal(0, PlayerPrefs.GetInt("ClearData"));
 	}
 }

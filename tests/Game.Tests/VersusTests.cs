@@ -191,12 +191,17 @@ public class VersusTests
 		Run(FriendControl.sharedControl.PullInfo(false));
 		Assert.Null(Match("bob"));
 		Assert.True(TestHost.StepUntil(() => Tree("matches/alice_bob") == "null"));
+		// Its results asked for once it is gone: the error, with Rematch and Friend off.
+		MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>().GetResults("bob");
+		Assert.True(TestHost.StepUntil(() => Text("Menus/ResultVs/MessagePlayer/text1") == "error"));
+		Assert.False(SceneKit.FindPath("Menus/ResultVs/Buttons/Rematch").GetComponent<UnityEngine.UI.Button>().interactable);
+		Assert.False(SceneKit.FindPath("Menus/ResultVs/Friend").activeSelf);
 
-		// 2 s short of 48 h: alice's row counts down, and its expiry note stays.
+		// 10 s short of 48 h: alice's row counts down, and its expiry note stays.
 		Be(bobDir, "bob");
 		Vs.FindMatch();
 		Assert.True(TestHost.StepUntil(() => Match("alice") != null));
-		old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 48 * 3600 + 2;
+		old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 48 * 3600 + 10;
 		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"lastAction\":" + old + "}", out status);
 		Be(aliceDir, "alice");
 		Assert.True(TestHost.StepUntil(() => Entry("bob") != null && Entry("bob").infoText.text == "match expired"));
@@ -212,6 +217,14 @@ public class VersusTests
 		Vs.friendsMenu.FacebookLogin();
 		Assert.True(TestHost.StepUntil(() => Vs.friendsMenu.friendsList.errorText.text.Contains("logged in")));
 		Assert.Empty(Entries);
+		// A search with no contacts loaded finds none; with contacts, each search looks through all of them.
+		Do("type Menus/Vs/Friends/Search car", "tap Menus/Vs/Friends/SearchButton");
+		Assert.True(TestHost.StepUntil(() => Vs.friendsMenu.friendsList.errorText.text == "No matches found"));
+		Vs.friendsMenu.LoadFacebook(new[] { new FriendData("carl", "carl"), new FriendData("cara", "cara"), new FriendData("dan", "dan") });
+		Do("type Menus/Vs/Friends/Search car", "tap Menus/Vs/Friends/SearchButton");
+		Assert.Equal(2, Entries.Count);
+		Do("type Menus/Vs/Friends/Search dan", "tap Menus/Vs/Friends/SearchButton");
+		Assert.Equal("dan", Assert.Single(Entries.Cast<Friend>()).data.userID);
 	}
 
 	static string Badge => Text("Menus/SideBar/Bubble/Text") + (SceneKit.FindPath("Menus/SideBar/Bubble").GetComponent<CanvasGroup>().alpha == 1 ? "" : " hidden");
@@ -250,6 +263,9 @@ public class VersusTests
 		Do("wait 1", "tap Menus/Vs/Leaderboard/Options/Viewport/Toggles/FriendsToggle");
 		Assert.True(TestHost.StepUntil(() => Vs.leaderboard.entries.Count == 2));
 		Assert.Equal(new[] { "1 alice 1 / 0", "2 bob 0 / 1" }, Board);
+		// The finished match made into a rematch drops its rounds: the next action is to play.
+		Match("bob").Rematch();
+		Assert.Equal("play", Match("bob").GetStatus());
 	}
 
 	[Fact]
@@ -264,6 +280,45 @@ public class VersusTests
 		Assert.True(TestHost.StepUntil(() => UnityEngine.Object.FindObjectOfType<Control>() != null));
 		Assert.Contains("\"answer\":1", Tree("matches/alice_bob"));
 		Assert.Equal(1, Match("alice").record.answer);
+		// The match is gone by the end of the round: the results show the error and their buttons.
+		Assert.True(TestHost.StepUntil(() => At("Game")));
+		RecordManager.sharedRecordManager.DeleteMatch("alice");
+		Do("wait 1", "tap Menus/Game/Controls/Pause", "tap Menus/Pause/Forfeit");
+		Assert.True(TestHost.StepUntil(() => At("ResultVs") && SceneKit.FindPath("Menus/ResultVs/Buttons").GetComponent<CanvasGroup>().interactable));
+		Assert.Equal("error", Text("Menus/ResultVs/MessageYou/text1"));
+		Assert.False(SceneKit.FindPath("Menus/ResultVs/Buttons/Rematch").GetComponent<UnityEngine.UI.Button>().interactable);
+	}
+
+	// alice plays while bob accepts and plays, so her screen keeps the answer from before (0). Once
+	// bob has seen the results too, her Rematch starts the next round.
+	[Fact]
+	public void RematchAfterBothHaveSeenTheResultsStartsTheNextRound()
+	{
+		AliceChallengesBob();
+		int status;
+		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"answer\":1,\"resultsB\":\"500:50:0\"}", out status);
+		ResultVsMenu menu = Finish("bob", 900);
+		Assert.True(TestHost.StepUntil(() => Match("bob").HaveViewed()));
+		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"resultsViewedB\":true}", out status);
+		Run(FriendControl.sharedControl.PullInfo(false));
+		Assert.True(Match("bob").TheyViewed());
+		menu.Rematch();
+		Assert.True(TestHost.StepUntil(() => MenuControl.sharedMenu.currentMenu is HeadToHeadMenu));
+		Assert.Equal("play", Match("bob").GetStatus());
+	}
+
+	// Both rounds are in and neither player has seen them: alice opens the results first, from
+	// the list, and counts the match for both.
+	[Fact]
+	public void ResultsOpenedFirstFromTheListCountTheMatchForBoth()
+	{
+		AliceChallengesBob();
+		int status;
+		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"answer\":1,\"resultsA\":\"900:50:0\",\"resultsB\":\"500:50:0\"}", out status);
+		Run(FriendControl.sharedControl.PullInfo(false));
+		Assert.Equal("results", Match("bob").GetStatus());
+		MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>().GetResults("bob");
+		Assert.True(TestHost.StepUntil(() => Tree("players/alice").Contains("\"wins\":1") && Tree("players/bob").Contains("\"losses\":1")));
 	}
 
 	// Name entry: a player with no name is asked for one when the round's score goes up.
