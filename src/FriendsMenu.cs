@@ -124,7 +124,10 @@ public class FriendsMenu : MonoBehaviour
 	}
 	
 	public void LoadFriends(FriendData[] _data, bool search = false){
-		data = _data;
+		// Search results are shown without replacing the loaded list, so the next search looks
+		// through all of it again.
+		if( !search )
+			data = _data;
 		
 		findButton.interactable = true;
 		
@@ -132,11 +135,11 @@ public class FriendsMenu : MonoBehaviour
 
 		// Purges when there is new data or old entries remain; an empty list with no data is left
 		// alone so an existing error message is not cleared.
-		if( (data != null && data.Length > 0) || friendsList.entries.Count > 0 ) 
+		if( (_data != null && _data.Length > 0) || friendsList.entries.Count > 0 ) 
 			friendsList.PurgeList();
 		
-		if( data != null && data.Length > 0 ){
-			friendsList.PopulateWithFriends( data );
+		if( _data != null && _data.Length > 0 ){
+			friendsList.PopulateWithFriends( _data );
 		}else{
 			if(search)
 				friendsList.UpdateError ("No matches found");
@@ -246,9 +249,7 @@ public class FriendsMenu : MonoBehaviour
 				}else{	
 					// Social contacts are filtered locally over the loaded data; other screens
 					// query the server.
-					FriendData[] contacts = data;
-					LoadFriends( SearchFriends(contacts, search), true );
-					data = contacts;
+					LoadFriends( SearchFriends(data, search), true );
 					SetBack();
 				}
 				break;

@@ -80,6 +80,12 @@ public class VersusTests
 		return FirebaseTree.Handle("GET", "/" + path + ".json", new NameValueCollection(), "", out status);
 	}
 
+	static void Patch(string path, string json)
+	{
+		int status;
+		FirebaseTree.Handle("PATCH", "/" + path + ".json", new NameValueCollection(), json, out status);
+	}
+
 	static string Notice => MenuControl.sharedMenu.GetMenu("NotificationBar").GetComponent<NotificationBar>().notification.GetComponentInChildren<UnityEngine.UI.Text>().text;
 
 	// bob exists on the tree; alice finds him, adds him and challenges him from the list.
@@ -185,9 +191,8 @@ public class VersusTests
 		Assert.True(TestHost.StepUntil(() => Match("alice") != null));
 		Be(aliceDir, "alice");
 		Assert.NotNull(Match("bob"));
-		int status;
 		long old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 49 * 3600;
-		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"lastAction\":" + old + "}", out status);
+		Patch("matches/alice_bob", "{\"lastAction\":" + old + "}");
 		Run(FriendControl.sharedControl.PullInfo(false));
 		Assert.Null(Match("bob"));
 		Assert.True(TestHost.StepUntil(() => Tree("matches/alice_bob") == "null"));
@@ -202,7 +207,7 @@ public class VersusTests
 		Vs.FindMatch();
 		Assert.True(TestHost.StepUntil(() => Match("alice") != null));
 		old = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 48 * 3600 + 10;
-		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"lastAction\":" + old + "}", out status);
+		Patch("matches/alice_bob", "{\"lastAction\":" + old + "}");
 		Be(aliceDir, "alice");
 		Assert.True(TestHost.StepUntil(() => Entry("bob") != null && Entry("bob").infoText.text == "match expired"));
 		Do("wait 2");
@@ -249,8 +254,7 @@ public class VersusTests
 		Assert.True(TestHost.StepUntil(() => At("Vs") && Entry("alice") != null && Entry("alice").nameText.text == "alice"));
 		Assert.Equal("alice", RecordManager.sharedRecordManager.GetFriend("alice").name);
 
-		int status;
-		FirebaseTree.Handle("PATCH", "/players/carl.json", new NameValueCollection(), "{\"name\":\"carl\",\"wins\":3,\"losses\":2}", out status);
+		Patch("players/carl", "{\"name\":\"carl\",\"wins\":3,\"losses\":2}");
 		ToMain(aliceDir, "alice", "alice");
 		Assert.True(TestHost.StepUntil(() => Notice == "match against bob complete!" && Badge == "1"));
 		Assert.Equal("results", Match("bob").GetStatus());
@@ -295,11 +299,10 @@ public class VersusTests
 	public void RematchAfterBothHaveSeenTheResultsStartsTheNextRound()
 	{
 		AliceChallengesBob();
-		int status;
-		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"answer\":1,\"resultsB\":\"500:50:0\"}", out status);
+		Patch("matches/alice_bob", "{\"answer\":1,\"resultsB\":\"500:50:0\"}");
 		ResultVsMenu menu = Finish("bob", 900);
 		Assert.True(TestHost.StepUntil(() => Match("bob").HaveViewed()));
-		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"resultsViewedB\":true}", out status);
+		Patch("matches/alice_bob", "{\"resultsViewedB\":true}");
 		Run(FriendControl.sharedControl.PullInfo(false));
 		Assert.True(Match("bob").TheyViewed());
 		menu.Rematch();
@@ -313,8 +316,7 @@ public class VersusTests
 	public void ResultsOpenedFirstFromTheListCountTheMatchForBoth()
 	{
 		AliceChallengesBob();
-		int status;
-		FirebaseTree.Handle("PATCH", "/matches/alice_bob.json", new NameValueCollection(), "{\"answer\":1,\"resultsA\":\"900:50:0\",\"resultsB\":\"500:50:0\"}", out status);
+		Patch("matches/alice_bob", "{\"answer\":1,\"resultsA\":\"900:50:0\",\"resultsB\":\"500:50:0\"}");
 		Run(FriendControl.sharedControl.PullInfo(false));
 		Assert.Equal("results", Match("bob").GetStatus());
 		MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>().GetResults("bob");
