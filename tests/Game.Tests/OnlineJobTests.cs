@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// The online leaderboard jobs (DESIGN 7: 2, 7, 8, 10, 12), played through the start's commands.
+// The online jobs (Lockers, results, leaderboards, settings, sync), played through the start's commands.
 public class OnlineJobTests
 {
 	static string Php(string file, string query)

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static TestHost;
 
-// Versus (job 13) through FriendControl and the menus that call it, against the in-process tree.
+// Versus through FriendControl and the menus that call it, against the in-process tree.
 // Two players share the server: each has a data folder (prefs and records); Be() switches.
 public class VersusTests
 {
