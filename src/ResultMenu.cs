@@ -5,7 +5,7 @@ public class ResultMenu : Menu {
 	private Control _control;
 	public Control control{
 		get{
-			if(!(bool)_control){
+			if(!_control){
 				_control = FindObjectOfType<Control>();
 			}
 			return _control;
