@@ -40,8 +40,8 @@ public class PauseMenu : Menu {
 	}
 
 	public void UpdateAudioColors(){
-		((Text)transform.Find("SFX").Find("Text").GetComponent<Text>()).color = PlayerPrefs.GetInt("SFX") == 1 ? new Color(1, 128f/255f, 64f/255f) : Color.red;
-		((Text)transform.Find("Music").Find("Text").GetComponent<Text>()).color = PlayerPrefs.GetInt("Music") == 1 ? new Color(1, 128f/255f, 64f/255f) : Color.red;
+		transform.Find("SFX").Find("Text").GetComponent<Text>().color = PlayerPrefs.GetInt("SFX") == 1 ? new Color(1, 128f/255f, 64f/255f) : Color.red;
+		transform.Find("Music").Find("Text").GetComponent<Text>().color = PlayerPrefs.GetInt("Music") == 1 ? new Color(1, 128f/255f, 64f/255f) : Color.red;
 	}
 	
 	public void ToggleMusic(){

@@ -64,12 +64,12 @@ public class PlayMenu : Menu {
 
 	public void PlayTutorial(){
 		PlayerPrefs.SetString("Mode", "Tutorial");
-		((LoadingMenu)MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>()).Load("Tutorial");
+		MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().Load("Tutorial");
 		MenuControl.sharedMenu.GoToMenu("Loading");
 	}
 	
 	public void Play(){
-		((LoadingMenu)MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>()).Load("Game");		
+		MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().Load("Game");		
 		MenuControl.sharedMenu.GoToMenu("Loading");
 	}
 
