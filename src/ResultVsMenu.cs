@@ -122,7 +122,7 @@ public class ResultVsMenu: Menu {
 		
 		friendButton.gameObject.SetActive(record != null && !RecordManager.sharedRecordManager.FriendExists(opponentID));
 		
-		this.gameType = type;
+		gameType = type;
 		
 		if(gameType == Control.GameType.ARCADE) {
 			menus[0].ShowArcadeResults(level, score, accuracy, bonus, true);
