@@ -365,9 +365,8 @@ public class ResultVsMenu: Menu {
 	}
 	
 	public void Menu() {
-		string subCode = "Vs";
 		MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().Load("Main");
-		MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().subCode = subCode;
+		MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().subCode = "Vs";
 		MenuControl.sharedMenu.GoToMenu("Loading");
 	}
 	
