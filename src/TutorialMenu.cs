@@ -120,7 +120,7 @@ public class TutorialMenu : Menu
         if ( slideTimer.running )
         {
             // On the welcome slide any key skips the wait.
-            if ( slideTimer.Update( Time.deltaTime ) == -1 ||
+            if ( slideTimer.Update( Time.deltaTime ) == TimerStatus.COMPLETE ||
                  (( Input.anyKey && currentSlide == SlideType.WELCOME ) ) )
             {
                 slideTimer.Stop();
