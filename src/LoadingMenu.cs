@@ -53,7 +53,7 @@ public class LoadingMenu : Menu{
             }
         }
 
-		if (splashTimer.Update (Time.deltaTime) == -1) {
+		if (splashTimer.Update (Time.deltaTime) == TimerStatus.COMPLETE) {
 			loadingBar.Initialize();
 
 			loadTimer.Start();
@@ -65,7 +65,7 @@ public class LoadingMenu : Menu{
 			iTween.Stop(gameObject);
 		}
 
-		if (loadTimer.Update (Time.deltaTime) == -1) {
+		if (loadTimer.Update (Time.deltaTime) == TimerStatus.COMPLETE) {
 			if(!syncCheck){
 				Sync();
 			}
