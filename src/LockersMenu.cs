@@ -180,9 +180,9 @@ public class LockersMenu : Menu {
 
 	public void UpdateAudioColors(){
 		transform.Find ("SFX").Find ("Text").GetComponent<Text> ().color = 
-			PlayerPrefs.GetInt ("SFX") == 1f? new Color (1.0f, 0.5019608f, 0.2509804f) : Color.red;
+			PlayerPrefs.GetInt ("SFX") == 1? new Color (1.0f, 0.5019608f, 0.2509804f) : Color.red;
 		transform.Find ("Music").Find ("Text").GetComponent<Text> ().color = 
-			PlayerPrefs.GetInt ("Music") == 1f? new Color (1.0f, 0.5019608f, 0.2509804f) : Color.red;
+			PlayerPrefs.GetInt ("Music") == 1? new Color (1.0f, 0.5019608f, 0.2509804f) : Color.red;
 	}
 
 	public void ToggleMusic(){
