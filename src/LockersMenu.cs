@@ -59,7 +59,7 @@ public class LockersMenu : Menu {
 		SelectGender (gender);
 		initialized = true;
 
-		foreach(SwatchBoard swatch in this.GetComponentsInChildren<SwatchBoard>(true)){
+		foreach(SwatchBoard swatch in GetComponentsInChildren<SwatchBoard>(true)){
 			swatch.GeneratePalate();
 		}
 
@@ -155,14 +155,14 @@ public class LockersMenu : Menu {
 
 		stance = i;
 
-		((stanceButtons [i]).GetComponent<Image> ()).sprite = selectedSprite;
-		((stanceButtons [(i + 1) % 2]).GetComponent<Image>()).sprite = unselectedSprite;
+		stanceButtons [i].GetComponent<Image> ().sprite = selectedSprite;
+		stanceButtons [(i + 1) % 2].GetComponent<Image>().sprite = unselectedSprite;
 	}
 
 	public void SelectGender(int i){
 		gender = i;
-		((genderButtons [i]).GetComponent<Image> ()).sprite = selectedSprite;
-		((genderButtons [(i + 1) % 2]).GetComponent<Image>()).sprite = unselectedSprite;
+		genderButtons [i].GetComponent<Image> ().sprite = selectedSprite;
+		genderButtons [(i + 1) % 2].GetComponent<Image>().sprite = unselectedSprite;
 
         // Disable/Enable Hair Color
         transform.Find("SwatchBoardHair").gameObject.SetActive(i == 1);
