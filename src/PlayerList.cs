@@ -189,13 +189,13 @@ public class PlayerList : MonoBehaviour {
 				leader.HighlightPlayer();
 				
 				// Keeps the player's row about three rows below the top of the view. Example:
-				// player at index 10 of 26 entries gives num 7, 7/20 = 0.35, so scrollPos is 0.65;
-				// rows 0 to 3 give num 0 and scrollPos 1, the top.
-				float num = Mathf.Clamp(i - 3, 0, float.PositiveInfinity);
+				// player at index 10 of 26 entries gives scrollRows 7, 7/20 = 0.35, so scrollPos is 0.65;
+				// rows 0 to 3 give scrollRows 0 and scrollPos 1, the top.
+				float scrollRows = Mathf.Clamp(i - 3, 0, float.PositiveInfinity);
 				// ScrollRect's vertical position runs from 1 at the top to 0 at the bottom, hence
 				// 1 minus the fraction. With six or fewer entries the divisor is zero or negative,
-				// and the clamp takes the result to 0 or 1; num 0 is not divided, as 0/0 is NaN.
-				scrollPos = 1 - Mathf.Clamp(num == 0 ? 0 : num / (entries.Count - 6), 0, 1);
+				// and the clamp takes the result to 0 or 1; scrollRows 0 is not divided, as 0/0 is NaN.
+				scrollPos = 1 - Mathf.Clamp(scrollRows == 0 ? 0 : scrollRows / (entries.Count - 6), 0, 1);
 			}
 			
 			if (RecordManager.sharedRecordManager.NameIsFriend(leaderData[i].name) || RecordManager.sharedRecordManager.MatchExists(leaderData[i].name)) {
@@ -275,10 +275,10 @@ public class PlayerList : MonoBehaviour {
 			entryHeight = ((ListEntry)entries[0]).GetComponent<RectTransform>().sizeDelta.y;
 		}
 		
-		int num = entries.Count;
+		int rows = entries.Count;
 		// pad adds blank rows of entry height to the bottom of the scrollable area.
-		num += pad;
-		content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, entryHeight * num + stretch);
+		rows += pad;
+		content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, entryHeight * rows + stretch);
 	}
 	
 	public void RemoveEntries(ArrayList toRemove) {
