@@ -160,7 +160,7 @@ public class LeaderboardControl : OnlineControl {
 
 			Debug.Log("Synching record - Mode: " + record.mode + " Level: " + record.level + " Total: " + record.total);
 
-			StartCoroutine(SyncScore(records[i] as OnlineRecord, (i == records.Count-1) ));
+			StartCoroutine(SyncScore(record, (i == records.Count-1) ));
 		}
 	}
 
@@ -177,7 +177,7 @@ public class LeaderboardControl : OnlineControl {
 			
 			Debug.Log("Updating record - Mode: " + record.mode + " Level: " + record.level + " Total: " + record.total);
 			
-			StartCoroutine(UpdateScore(records[i] as OnlineRecord, (i == records.Count-1) ));
+			StartCoroutine(UpdateScore(record, (i == records.Count-1) ));
 		}
 	}
 		
