@@ -549,9 +549,6 @@ public class LeaderboardControl : OnlineControl {
 		}
 
 		for(int i = 0; i < textlist.Length; i++) {			
-			//Calculate record index
-			int ind = Mathf.FloorToInt(i/3);
-			
 			switch(i%3) {
 			default:
 				mode = int.Parse(textlist[i]);
