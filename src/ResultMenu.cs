@@ -491,7 +491,7 @@ public class ResultMenu : Menu {
 				// Arcade bonus is stored in hundredths of a second: 1234 shows as "12.34 s".
 				bonusText.text = (bonus / 100f).ToString("F2") + " s";
 			}else{
-				bonusText.text = Mathf.Round((float)bonus) + " waves";
+				bonusText.text = Mathf.Round(bonus) + " waves";
 			}
 		break;
 		case 3: // Total
