@@ -56,7 +56,7 @@ public class Friend : ListEntry{
 	public FriendsMenu menu{
 		get{
 			if( _menu == null ){
-				_menu = FindObjectOfType<FriendsMenu>() as FriendsMenu;
+				_menu = FindObjectOfType<FriendsMenu>();
 			}
 			return _menu;
 		}
@@ -487,7 +487,7 @@ public class Friend : ListEntry{
 	}
 
 	public void RaiseUpdate( float value ){
-		Image[] cColors = colors.GetComponentsInChildren<Image>() as Image[];
+		Image[] cColors = colors.GetComponentsInChildren<Image>();
 		for(int x = 0;x < cColors.Length;x ++){
 			// Each swatch uses a steeper curve (power 2, 3.5, 5), so they finish rising one after
 			// another.

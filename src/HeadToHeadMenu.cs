@@ -157,7 +157,7 @@ public class HeadToHeadMenu : Menu
 			PlayerPrefs.SetInt("VS", 1);
 			PlayerPrefs.SetString("Opponent", opponentID);
 
-			HeadToHeadMenu menu = MenuControl.sharedMenu.GoToMenu("HeadToHead").GetComponent<HeadToHeadMenu>() as HeadToHeadMenu;
+			HeadToHeadMenu menu = MenuControl.sharedMenu.GoToMenu("HeadToHead").GetComponent<HeadToHeadMenu>();
 			menu.Initialize( record.record.mode, record.record.level, true );
 			// Unlike PlayVs, this loads the match from a notification, so the intro waits for
 			// LoadSuccess or LoadFail.
