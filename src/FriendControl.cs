@@ -61,7 +61,7 @@ public class FriendControl : OnlineControl {
 	// Social friends could only be matched to players by a social id, which no player entry keeps.
 	void FacebookCallback(IGraphResult result) {
 		if(friendsMenu) {
-			friendsMenu.LoadFacebook((FriendData[])null, result.Error != null);
+			friendsMenu.LoadFacebook(null, result.Error != null);
 		}
 		if(result.Error != null) {
 			LoadingError(result.Error);
@@ -86,7 +86,7 @@ public class FriendControl : OnlineControl {
 			LoadingSuccess();
 			friendsMenu.LoadSearch(ToPlayers(request.value));
 		} else {
-			friendsMenu.LoadSearch((FriendData[])null, true);
+			friendsMenu.LoadSearch(null, true);
 			Error("searching players");
 		}
 	}

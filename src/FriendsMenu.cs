@@ -154,7 +154,7 @@ public class FriendsMenu : MonoBehaviour
 
 		// Null data with init true clears the list without the "No players found" error, so the
 		// hint below can be shown instead.
-		LoadSearch((FriendData[])null, true);
+		LoadSearch(null, true);
 		friendsList.UpdateError( "Use the search bar to find friends" );
 	}
 	
@@ -177,7 +177,7 @@ public class FriendsMenu : MonoBehaviour
 	}
 
 	public void LoadFacebook(){
-		LoadFacebook((FriendData[])null, true);
+		LoadFacebook(null, true);
 	}
 	
 	public void LoadFacebook(FriendData[] friends, bool init = false){
@@ -337,7 +337,7 @@ public class FriendsMenu : MonoBehaviour
 				
 				// Shows the empty-list message once the last friend has been removed.
 				if(friendsList.entries.Count == 0)
-					LoadFriends((FriendData[]) null);
+					LoadFriends(null);
 
 				// DETERMINE FRIENDSHIP STATUS FOR NEW 
 				foreach(Friend friend in toFriend){
