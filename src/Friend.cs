@@ -611,10 +611,10 @@ public class Friend : ListEntry{
 	}
 
 	public void StatusError(){
-		SetStatus(Friend.FriendStatus.ERROR);
+		SetStatus(FriendStatus.ERROR);
 	}
 
-	public void SetStatus( Friend.FriendStatus stat ){
+	public void SetStatus( FriendStatus stat ){
 		status = stat;
 		// Each status decides which controls are shown. ACCEPT shows accept and deny in place of
 		// the single status button.
