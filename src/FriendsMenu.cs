@@ -462,7 +462,7 @@ public class FriendsMenu : MonoBehaviour
 
 
 	public void InviteFriends(){
-		FB.Mobile.AppInvite(new System.Uri("https://fb.me/YOUR_APP_LINK_ID"), null /*customImage*/,	AppInviteCallback);
+		FB.Mobile.AppInvite(new Uri("https://fb.me/YOUR_APP_LINK_ID"), null /*customImage*/,	AppInviteCallback);
 	}
 
 	public void AppInviteCallback(IResult result){

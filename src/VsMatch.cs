@@ -10,7 +10,7 @@ using System.Text;
 /// One challenge between two players as exchanged with the server. Each results field holds
 /// "score:accuracy:bonus" or the literal "nothing" before that player has played.
 /// </summary>
-[System.Serializable]
+[Serializable]
 public class MatchRecord
 {
     public string userA;
@@ -55,7 +55,7 @@ public class MatchRecord
 
 
 #region Class GameRecord
-[System.Serializable]
+[Serializable]
 public class GameRecord
 {
     public FriendData opponent;
@@ -275,7 +275,7 @@ public class GameRecord
         if(record == "nothing") return null;
         RoundRecord roundRec = null;
         // RemoveEmptyEntries means "1::2" gives two parts and so returns null instead of throwing.
-        string[] recArray = record.Split(new string[]{":"},System.StringSplitOptions.RemoveEmptyEntries);
+        string[] recArray = record.Split(new string[]{":"},StringSplitOptions.RemoveEmptyEntries);
         if(recArray.Length == 3)
         {
             roundRec = new RoundRecord();
