@@ -288,8 +288,7 @@ public class GameRecord
     public static string RoundRecordToString(RoundRecord record)
     {
         // Inverse of StringToRoundRecord; a round of 0,0,0 produces the forfeit marker "0:0:0".
-        string recordString = record.score + ":" + record.accuracy + ":" + record.bonus;
-        return recordString;
+        return record.score + ":" + record.accuracy + ":" + record.bonus;
         
     }
     
