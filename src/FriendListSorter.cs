@@ -33,7 +33,7 @@ public class MatchSorter : IComparer
 		GameRecord matchX = RecordManager.sharedRecordManager.GetMatch (x.userID);
 		GameRecord matchY = RecordManager.sharedRecordManager.GetMatch (y.userID);
 
-		if ((matchX == null && matchY == null)) {
+		if (matchX == null && matchY == null) {
 			return string.Compare (x.name, y.name);
 		}
 
