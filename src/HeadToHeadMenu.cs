@@ -121,10 +121,10 @@ public class HeadToHeadMenu : Menu
 		
 		LoadingMenu loadingMenu = MenuControl.sharedMenu.GetMenu("Loading") as LoadingMenu;
 		
-		RectTransform inserterator = loadingMenu.transform.Find("Insert").GetComponent<RectTransform>();
+		RectTransform insert = loadingMenu.transform.Find("Insert").GetComponent<RectTransform>();
 		// This menu is moved under the loading menu's Insert node so the intro stays visible
 		// during loading.
-		transform.GetComponent<RectTransform>().SetParent(inserterator);
+		transform.GetComponent<RectTransform>().SetParent(insert);
 		
 		// Clears currentMenu so SwitchMenu does not run the leave animation on this menu.
 		MenuControl.sharedMenu.currentMenu = null;
