@@ -74,7 +74,7 @@ public class Control : MonoBehaviour
 		get
 		{
 			if (test)
-				return (0);
+				return 0;
 			else
 				return ( ((float)Round.current.roundIndex) / (levelMax * 1f - 1f));
 		}
@@ -176,7 +176,7 @@ public class Control : MonoBehaviour
 	}
 	
 	void Start(){
-		if (PlayerPrefs.GetInt("Test") == (1))
+		if (PlayerPrefs.GetInt("Test") == 1)
 		{
 			PlayerPrefs.SetInt("Test",0);
 			test = true;
@@ -583,7 +583,7 @@ public class Control : MonoBehaviour
 					menu.ShowArcadeResults(Round.current.roundIndex, 
 														0, 
 														0, 
-														(int)0, 
+														0, 
 														false);
 				else
 					menu.ShowArcadeResults(Round.current.roundIndex, 
@@ -916,7 +916,7 @@ public class Control : MonoBehaviour
 			return FlipTarget(targetSpawn);
 		}
 		Debug.Log("Couldn't find target " + name);
-		return (null);
+		return null;
 	}
 	public Target FlipRandomTarget(bool canMove = true)
 	{
@@ -982,13 +982,13 @@ public class Control : MonoBehaviour
 			{
 				newTarget.BeginMove();
 			}
-			return (newTarget);
+			return newTarget;
 		}
-		return (null);
+		return null;
 	}
 	public Target FlipMovingTarget(string side)
 	{
-		if(side == "Middle") return (null);
+		if(side == "Middle") return null;
 		Transform targetSpawn = targetSpawns.Find(side);
 		if(targetSpawn)
 		{
@@ -1045,7 +1045,7 @@ public class Control : MonoBehaviour
 		newTarget.Initialize();
 		activeTargets.Add(newTarget);
 		
-		return (newTarget);
+		return newTarget;
 	}
 	
 	
@@ -1106,9 +1106,9 @@ public class Control : MonoBehaviour
 		if(targetSpawn != null)
 		{
 			Target newTarget = FlipTarget(targetSpawn);
-			return (newTarget);
+			return newTarget;
 		}
-		return (null);
+		return null;
 	}
 	
 	public void FlipGoalie(int goalieConfig)
