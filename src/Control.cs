@@ -658,7 +658,7 @@ public class Control : MonoBehaviour
 		// Sets the interval for the next delivery; ShotMade restarts this timer so a new puck
 		// arrives after each shot.
 		feedTimer.time = UnityEngine.Random.Range(0.2f,0.3f);
-		Puck puck = (GameObject.Instantiate(puckRef) as GameObject).GetComponent<Puck>();
+		Puck puck = GameObject.Instantiate(puckRef).GetComponent<Puck>();
 		puck.transform.parent = gameTransform;
 		Vector3 enterSpawn = spawns.GetChild(UnityEngine.Random.Range(0,spawns.childCount)).position;
 		// The puck is placed at half its height so it sits on the ice.
@@ -693,8 +693,7 @@ public class Control : MonoBehaviour
 		{
 			EndSet();
 			SpawnSet(currentSet + 1);
-			float newTime = 0f;
-			newTime = Round.current.SetTime(currentSet, levelScale);
+			float newTime = Round.current.SetTime(currentSet, levelScale);
 			
 			if(test)
 				newTime += 5f;
@@ -1105,8 +1104,7 @@ public class Control : MonoBehaviour
 		}while(maxAttempts > 0);
 		if(targetSpawn != null)
 		{
-			Target newTarget = FlipTarget(targetSpawn);
-			return newTarget;
+			return FlipTarget(targetSpawn);
 		}
 		return null;
 	}
