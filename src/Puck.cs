@@ -240,7 +240,7 @@ public class Puck : MonoBehaviour {
 	public void RemoveNetCollision(){
 	}
 	public void Score(int val, Vector3 position, bool isBonus = false){
-		Effect e = Instantiate(impactParticle) as Effect;
+		Effect e = Instantiate(impactParticle);
 		e.transform.position = position;
 
 		if(!isBonus)
