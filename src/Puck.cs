@@ -265,8 +265,6 @@ public class Puck : MonoBehaviour {
 		Destroy(gameObject);
 	}
 
-	static Dictionary<string, int> ca;
-
 	public void GenerateScuff(Vector3 position){
 		var scuff = PoolManager.Spawn<Scuff>(null, null);
 		scuff.transform.parent = transform.parent;
