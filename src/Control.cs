@@ -260,7 +260,7 @@ public class Control : MonoBehaviour
 		int countDownResult = countDown.Update(Time.deltaTime);
 		// The timer's Update returns -1 on the frame it completes and a positive value while it
 		// runs.
-		if(countDownResult == -1) // timer complete
+		if(countDownResult == TimerStatus.COMPLETE) // timer complete
 		{
 			RoundBegin();
 		}
@@ -286,7 +286,7 @@ public class Control : MonoBehaviour
 		}	
 		
 		int result = roundTimer.Update(Time.deltaTime);
-		if(result == -1) 
+		if(result == TimerStatus.COMPLETE) 
 		{
 			switch (gameType)
 			{
@@ -337,7 +337,7 @@ public class Control : MonoBehaviour
 			case GameType.ARCADE:
 				// In arcade this ends the round once noMorePucks completes; the timer only counts
 				// while the round timer runs.
-				if(noMorePucks.Update(Time.deltaTime) == -1)
+				if(noMorePucks.Update(Time.deltaTime) == TimerStatus.COMPLETE)
 				{
 					RoundEnd();
 				}
@@ -346,14 +346,14 @@ public class Control : MonoBehaviour
 		}
 		
 		result = nextRoundTimer.Update (Time.deltaTime);
-		if(result == -1)
+		if(result == TimerStatus.COMPLETE)
 		{
 			//start next round
 			RoundSetup();
 		}
 		
 		result = feedTimer.Update(Time.deltaTime);
-		if(result == -1)
+		if(result == TimerStatus.COMPLETE)
 		{
 			Feed();
 		}
@@ -382,7 +382,7 @@ public class Control : MonoBehaviour
 		}
 		
 		result = targetSpawnTimer.Update(Time.deltaTime);
-		if(result == -1)
+		if(result == TimerStatus.COMPLETE)
 		{
 			
 			// Tutorial rounds only end here after the test slide; trial and VS cycle sets until

@@ -142,7 +142,7 @@ public class Player : MonoBehaviour {
 
 		cradleBonusTimer.Update(Time.deltaTime);
 		// When the post-shot cooldown ends, the cradle animation drops to idle.
-		if(shotCooldown.Update(Time.deltaTime) == -1) animator.SetFloat("Cradle", 0);
+		if(shotCooldown.Update(Time.deltaTime) == TimerStatus.COMPLETE) animator.SetFloat("Cradle", 0);
 	}
 
 	public void Ready(){

@@ -105,7 +105,7 @@ public class Puck : MonoBehaviour {
 	
 	void Update () {
 		// Shots that have run their 5 s life are destroyed.
-		if(shotLife.Update(Time.deltaTime) == -1) Remove();
+		if(shotLife.Update(Time.deltaTime) == TimerStatus.COMPLETE) Remove();
 		// Update the cooldowns
 		if(netHitCooldown > 0f) netHitCooldown -= Time.deltaTime;
 		if(wallhitCooldown > 0f) wallhitCooldown -= Time.deltaTime;

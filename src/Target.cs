@@ -155,11 +155,11 @@ public class Target : MonoBehaviour
 	
     void Update()
     {
-        if (hitTimer.Update(Time.deltaTime) == -1)
+        if (hitTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE)
         {
             PoolManager.Despawn<Target>(this);
         }
-        if (bonusTimer.Update(Time.deltaTime) == -1)
+        if (bonusTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE)
         {
             Reset();
         }
