@@ -116,9 +116,9 @@ public class Player : MonoBehaviour {
 		if(aiming && puck != null){
 			minCam = 0.5f;
 			Vector3 aimPos = GetAimPos();
-			Vector3 _p = Camera.main.WorldToViewportPoint(aimPos);
-			aimImage.rectTransform.anchorMin = _p;
-			aimImage.rectTransform.anchorMax = _p;
+			Vector3 viewportPos = Camera.main.WorldToViewportPoint(aimPos);
+			aimImage.rectTransform.anchorMin = viewportPos;
+			aimImage.rectTransform.anchorMax = viewportPos;
 			// The aim timer runs at twice the cradle speed, so a full cradle drains the 3 s timer
 			// in 1.5 s.
 			aimTimer.Update(Time.deltaTime * cradleSpeed * 2);
