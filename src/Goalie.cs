@@ -50,10 +50,10 @@ public class Goalie : MonoBehaviour
 				PoolManager.Despawn (col, PoolManager.poolManager.GetPool ("Goalie" + col.goalieIndex));
 			// Add new goalie model
 			if (index != -1) {
-				GoalieCollision reference = PoolManager.Spawn<GoalieCollision> (PoolManager.poolManager.GetPool ("Goalie" + index), PoolManager.poolManager.control.references.GetGoalieRef (index));
-				reference.transform.parent = transform;
-				reference.transform.localPosition = Vector3.zero;
-				reference.transform.localEulerAngles = Vector3.zero;
+				GoalieCollision model = PoolManager.Spawn<GoalieCollision> (PoolManager.poolManager.GetPool ("Goalie" + index), PoolManager.poolManager.control.references.GetGoalieRef (index));
+				model.transform.parent = transform;
+				model.transform.localPosition = Vector3.zero;
+				model.transform.localEulerAngles = Vector3.zero;
 			}
 		}
 
