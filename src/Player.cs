@@ -239,6 +239,6 @@ public class Player : MonoBehaviour {
 	public Vector3 GetAimPos(){
 		// Aim in [-1,1] maps to ±1.25 by ±0.75 units around a point 0.5 in front of the net, plus
 		// random spread scaled by innacuracy.
-		return net.transform.position + new Vector3(0, 0f, -0.5f) + Fnc.Vec2ToVec3(new Vector2(aim.x * shotZone.x, aim.y * shotZone.y) + (UnityEngine.Random.insideUnitCircle * innacuracy));
+		return net.transform.position + new Vector3(0, 0f, -0.5f) + Fnc.Vec2ToVec3(new Vector2(aim.x * shotZone.x, aim.y * shotZone.y) + (Random.insideUnitCircle * innacuracy));
 	}
 }
