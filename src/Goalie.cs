@@ -41,7 +41,7 @@ public class Goalie : MonoBehaviour
 	/// </summary>
 	public void SetGoalie (int index)
 	{
-		GetComponentInChildren<MeshRenderer> ().enabled = !(index == -1);
+		GetComponentInChildren<MeshRenderer> ().enabled = index != -1;
 		GetComponentInChildren<MeshRenderer> ().material = index == -1 ? null : materials [index];
 
 		if (Application.isPlaying) {

@@ -55,7 +55,7 @@ public struct Timer
 
     public bool running 
     { 
-        get { return !(currentTime == -1); } 
+        get { return currentTime != -1; } 
     }
 
     public void Start()
