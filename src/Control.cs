@@ -681,7 +681,7 @@ public class Control : MonoBehaviour
 				i == prevSet
 				&& Round.current.targetSets.Count > 1
 				&& maxAttempt > 0;
-				i = (int)Fnc.RandomRangeWithSeed(0,Round.current.targetSets.Count,ref setSeed),
+				i = Fnc.RandomRangeWithSeed(0,Round.current.targetSets.Count,ref setSeed),
 				maxAttempt--)
 			{
 				//exit for loop
