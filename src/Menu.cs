@@ -76,11 +76,9 @@ public class Menu : MonoBehaviour {
             return;
         }
         else { // Standard transition
-            float temp;
             float start = tempFade ? 0 : 1;
             group.alpha = start;
-            temp = start;
-            iTween.ValueTo(gameObject, iTween.Hash("from", temp, "to", 1, "time", transitionTime,
+            iTween.ValueTo(gameObject, iTween.Hash("from", start, "to", 1, "time", transitionTime,
                 "easetype", iTween.EaseType.linear, "onupdate", "FadeUpdate", "onupdatecallback", gameObject,
                 "oncomplete", "EnterEnd", "oncompletecallback", gameObject));
         }
