@@ -79,7 +79,7 @@ public class NotificationBar : Menu {
 					}
 				}
 			} else if (status == "results"){
-				ResultVsMenu resultVsPopulator = (ResultVsMenu)MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
+				ResultVsMenu resultVsPopulator = MenuControl.sharedMenu.GoToMenu("ResultVs").GetComponent<ResultVsMenu>();
 				resultVsPopulator.GetResults(currentRecord.opponent.userID);
 			} else if (!(MenuControl.sharedMenu.currentMenu is VsMenu)){
 				MenuControl.sharedMenu.GoToMenu("Vs");
@@ -94,9 +94,8 @@ public class NotificationBar : Menu {
 					}
 				}
 			} else {
-				string subCode = "Vs";
-				((LoadingMenu)MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>()).Load("Main");
-				((LoadingMenu)MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>()).subCode = subCode;
+				MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().Load("Main");
+				MenuControl.sharedMenu.GetMenu("Loading").GetComponent<LoadingMenu>().subCode = "Vs";
 				MenuControl.sharedMenu.GoToMenu("Loading");
 			}
 		}
