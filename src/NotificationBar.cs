@@ -209,11 +209,11 @@ public class NotificationBar : Menu {
 		}
 
 		if (!(MenuControl.sharedMenu.currentMenu is VsMenu) && changeCount > 0){
-			Menu sidebarP = MenuControl.sharedMenu.GetMenu("SideBar");
-			if (sidebarP){
+			Menu sidebar = MenuControl.sharedMenu.GetMenu("SideBar");
+			if (sidebar){
 				// Sets the badge to the count of all changed ids, which includes ones that
 				// produced no message.
-				sidebarP.GetComponent<SideBar>().SetNotificationNumber(changes.Count);
+				sidebar.GetComponent<SideBar>().SetNotificationNumber(changes.Count);
 			}
 		}
 		
