@@ -124,10 +124,10 @@ public class RoundViewer : MonoBehaviour {
 		float w = tempOption.rect.rect.width;
 		optionDim = new Vector2(w, w);
 		// Index of the bottom row, used to size the scrollable content so the last row fits.
-		int temp = (int)Mathf.Ceil((last - 1) / 2f);
-		float middleX = 300;
-		Vector2 bottomRight = GetOptionPosition(1, temp);
-		Vector2 contentSize = new Vector2(middleX, -bottomRight.y + optionDim.y + 10);
+		int bottomRow = (int)Mathf.Ceil((last - 1) / 2f);
+		float contentWidth = 300;
+		Vector2 bottomRight = GetOptionPosition(1, bottomRow);
+		Vector2 contentSize = new Vector2(contentWidth, -bottomRight.y + optionDim.y + 10);
 		content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, contentSize.y);
 
 		//Configure scroll options
