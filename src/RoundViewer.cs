@@ -74,7 +74,7 @@ public class RoundViewer : MonoBehaviour {
 	/// </summary>
 	public void PreLoad() {
 		for(int i = 0; i < 100; i++) {
-			RoundOption option = (Instantiate(roundOptionRef) as GameObject).GetComponent<RoundOption>();
+			RoundOption option = Instantiate(roundOptionRef).GetComponent<RoundOption>();
 			option.rect.SetParent(optionCache);
 		}
 	}
@@ -256,7 +256,7 @@ public class RoundViewer : MonoBehaviour {
 		// The option stays under optionCache until SpawnOption reparents it, so the caller has to
 		// move it before asking again.
 		if(optionCache.childCount > 0) option = optionCache.GetChild(0).GetComponent<RoundOption>();
-		if(option == null) option = (Instantiate(roundOptionRef) as GameObject).GetComponent<RoundOption>();
+		if(option == null) option = Instantiate(roundOptionRef).GetComponent<RoundOption>();
 		return option;
 	}
 
