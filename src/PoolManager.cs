@@ -121,7 +121,7 @@ public class PoolManager : MonoBehaviour
 		
 		// Create a new pool and return it if a pool was not found
 		GameObject o = new GameObject ();
-		o.transform.parent = this.transform;
+		o.transform.parent = transform;
 		o.name = name;
 		o.gameObject.SetActive (false);
 		// The cache is cleared so that the next lookup also finds the new pool.

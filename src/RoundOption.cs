@@ -209,7 +209,7 @@ public class RoundOption : MonoBehaviour {
 	}
 	
 	public void AlphaUpdate(float value) {
-		this.group.alpha = value;
+		group.alpha = value;
 	}
 	
 	public void Lock() {
