@@ -244,7 +244,7 @@ public class RoundOption : MonoBehaviour {
 	public void Randomize() {
 		// The fake score runs from 1000 above the first medal threshold up to 20000 above the
 		// third. This makes the shown medal vary across the medal tiers.
-		int points = UnityEngine.Random.Range(RecordManager.sharedRecordManager.arcadeMedals[index][0]+1000, RecordManager.sharedRecordManager.arcadeMedals[index][2]+20000);
+		int points = Random.Range(RecordManager.sharedRecordManager.arcadeMedals[index][0]+1000, RecordManager.sharedRecordManager.arcadeMedals[index][2]+20000);
 		score.text = string.Format("{0:n0}",points);
 		int randomMedal = RoundRecord.GetMedal(points, RecordManager.sharedRecordManager.arcadeMedals[index]);
 		if(randomMedal < 3) {
