@@ -60,8 +60,7 @@ public class PoolManager : MonoBehaviour
 	public static void Despawn <T>(T despawned, Transform pool = null) where T : Component
 	{
 		if (pool == null) {
-			string poolobject = typeof(T).ToString ();
-			pool = poolManager.GetPool (poolobject);
+			pool = poolManager.GetPool (typeof(T).ToString ());
 		}
         if (Application.isPlaying)
         {
