@@ -91,25 +91,25 @@ public class RoundsMenu : Menu {
 			LiteUpgrade.Prompt();
 			return;
 		}
-		RoundOption castOption;
+		RoundOption roundOption;
 		// -1 deselects the current option, if it is spawned, and clears the leaderboard.
 		if(option == -1) {
-			castOption = GetOption(currentOption);
-			if(castOption) castOption.Deselect();
+			roundOption = GetOption(currentOption);
+			if(roundOption) roundOption.Deselect();
 			currentOption = -1;
 			leaderboard.PurgeList();
 			return;
 		} else {
-			castOption = GetOption(option);
+			roundOption = GetOption(option);
 		}
 
 		// GetOption returns null for rounds whose options are not spawned.
-		if(castOption == null) {
+		if(roundOption == null) {
 			Debug.Log("Couldn't find option: " + option);
 			return;
 		}
 
-		if(castOption.locked) return;
+		if(roundOption.locked) return;
 
 		if(currentOption != -1) {
 			RoundOption oldOption = GetOption(currentOption);
@@ -117,7 +117,7 @@ public class RoundsMenu : Menu {
 		}
 
 		currentOption = option;
-		castOption.Select();
+		roundOption.Select();
 
 		int[] medals;
 		if(roundType == "Arcade") {
