@@ -106,15 +106,15 @@ public class Player : MonoBehaviour {
 	}
 
 	void Update () {
-		float minCam = 0f;
-		float camSpeed = 0.5f;
+		float aimAlpha = 0f;
+		float aimFadeSpeed = 0.5f;
 
 		// Cradle is 1 while holding a puck and 0 otherwise, so with no puck both aim timer and
-		// camera fade stop advancing.
+		// reticle fade stop advancing.
 		float cradleSpeed = Mathf.Sqrt(animator.GetFloat("Cradle"));
 
 		if(aiming && puck != null){
-			minCam = 0.5f;
+			aimAlpha = 0.5f;
 			Vector3 aimPos = GetAimPos();
 			Vector3 viewportPos = Camera.main.WorldToViewportPoint(aimPos);
 			aimImage.rectTransform.anchorMin = viewportPos;
@@ -126,7 +126,7 @@ public class Player : MonoBehaviour {
 			// 0.9 * 0 + 0.1 = 0.1, then times 2.
 			aimImage.rectTransform.localScale = Vector3.one * (aimTimer.percentLeft * 0.9f + 0.1f) * 2f;
 		}
-		else camSpeed = 10f;
+		else aimFadeSpeed = 10f;
 
 		if(puck){
 			// The puck sits on the stick tip for the chosen gender, lifted half its height so it
@@ -134,11 +134,11 @@ public class Player : MonoBehaviour {
 			puck.transform.position = new Vector3(stickLaunchs[gender].transform.position.x, puck.height / 2, stickLaunchs[gender].transform.position.z);
 		}
 
-		camSpeed *= cradleSpeed;
+		aimFadeSpeed *= cradleSpeed;
 
 		// Fades reticle alpha toward 0.5 while aiming and 0 otherwise; the fade is fast when not
 		// aiming.
-		aimImage.color = Color.Lerp(aimImage.color, new Color(aimImage.color.r, aimImage.color.g, aimImage.color.b, minCam), Time.deltaTime * camSpeed);
+		aimImage.color = Color.Lerp(aimImage.color, new Color(aimImage.color.r, aimImage.color.g, aimImage.color.b, aimAlpha), Time.deltaTime * aimFadeSpeed);
 
 		cradleBonusTimer.Update(Time.deltaTime);
 		// When the post-shot cooldown ends, the cradle animation drops to idle.
