@@ -1249,9 +1249,9 @@ public class Control : MonoBehaviour
 		}
 	}
 	
-	public void UpdateRoundTimeText(bool stopped = false, float overload = -1)
+	public void UpdateRoundTimeText(bool stopped = false, float shownTime = -1)
 	{
-		float realTime = (overload == -1f)?roundTimer.currentTime:overload;
+		float realTime = (shownTime == -1f)?roundTimer.currentTime:shownTime;
 		roundTimeText.text = Mathf.Clamp(Mathf.Round(((stopped) ? roundTimer.time : realTime) * 10) / 10f, 0f, Mathf.Infinity).ToString("00.0");
 		
 		// The bar is 159 units wide when full and shrinks with the time left while a round runs.
