@@ -76,7 +76,7 @@ public class Control : MonoBehaviour
 			if (test)
 				return 0;
 			else
-				return ( ((float)Round.current.roundIndex) / (levelMax * 1f - 1f));
+				return ( Round.current.roundIndex / (levelMax * 1f - 1f));
 		}
 	}
 	private int _levelMax;

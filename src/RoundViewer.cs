@@ -238,7 +238,7 @@ public class RoundViewer : MonoBehaviour {
 		// Uses rows minus 2, at least 1, as the scrollable range. For example, 8 wrappers make 4
 		// rows, so count is 2 and index 1 maps to position 0.5.
 		float count = Mathf.Clamp(Mathf.Ceil(optionWrappers.Length / 2f) - 2, 1, Mathf.Infinity);
-		return 1 - Mathf.Clamp((float)index / count, 0, 1);
+		return 1 - Mathf.Clamp(index / count, 0, 1);
 	}
 
 	public int ScrollIndex(float position) {
