@@ -1335,7 +1335,6 @@ public class Control : MonoBehaviour
 	
 	public void TitleIntro()
 	{
-		int vsMode = PlayerPrefs.GetInt("VS");
 		// The round id is shown with underscores turned into dashes.
 		titleText.text = PlayerPrefs.GetString("Round").Replace("_","-");
 		titleText.transform.parent.gameObject.SetActive(true);
