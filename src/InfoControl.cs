@@ -34,7 +34,7 @@ public class InfoControl : MonoBehaviour {
 	void Update () {
 		// A return of -1 is treated as expiry; CheckFail and CheckResult restart the timer, so
 		// polls never overlap.
-		if(checkTimer.Update(Time.deltaTime) == -1)
+		if(checkTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE)
             CheckForInfo(false);
 	}
 

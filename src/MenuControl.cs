@@ -101,7 +101,7 @@ public class MenuControl : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Update returning -1 is treated as the timer firing, which re-enters the current menu.
-		if (enterDelayTimer.Update(Time.deltaTime) == -1){
+		if (enterDelayTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE){
 			currentMenu.Enter();
 		}
 	}

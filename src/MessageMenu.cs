@@ -36,7 +36,7 @@ public class MessageMenu : Menu {
 	void Update () {
 		// On timeout the confirm button is clicked in code, so any CustomConfirm listener also
 		// runs on auto close.
-		if (autoCloseTimer.Update(Time.deltaTime) == -1){
+		if (autoCloseTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE){
 			confirmButton.onClick.Invoke();
 		}
 	}

@@ -22,7 +22,7 @@ public class NotificationBar : Menu {
 	
 	// Update is called once per frame
 	void Update () {
-		if (showTimer.Update(Time.deltaTime) == -1){
+		if (showTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE){
 			Dismiss();
 		}
 	}

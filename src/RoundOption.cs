@@ -159,7 +159,7 @@ public class RoundOption : MonoBehaviour {
 		if(selected) {
 			// While the tile is selected, each expiry of the 0.3 s timer calls Select again, which
 			// flips between the two highlight sprites.
-			if(flashTimer.Update(Time.deltaTime)==-1) {
+			if(flashTimer.Update(Time.deltaTime) == TimerStatus.COMPLETE) {
 				Select ();
 			}
 		}

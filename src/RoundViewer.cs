@@ -60,7 +60,7 @@ public class RoundViewer : MonoBehaviour {
 		prevScrollIndex = scrollIndex;
 		// The scroll position is only checked each time scrollCheck runs out (0.5 s), so rows are
 		// repopulated at most that often, not every frame.
-		if(scrollCheck.Update(Time.deltaTime) == -1) {
+		if(scrollCheck.Update(Time.deltaTime) == TimerStatus.COMPLETE) {
 			scrollIndex = ScrollIndex(scroll.verticalNormalizedPosition);
 			// Keeps three rows either side of the current one populated.
 			if(scrollIndex != prevScrollIndex) PopulateRange(scrollIndex - 3, scrollIndex + 3);
